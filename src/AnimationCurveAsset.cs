@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace Quamelio {
+
+	[CreateAssetMenu(fileName = "AnimationCurve", menuName = "Quamelio Studios/Animation Curve")]
+	public class AnimationCurveAsset : ClassToAsset<AnimationCurve> { }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Quamelio
+{
+    public class DesignEditingFooterMenuUI : QuamelioUI
+    {
+
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Quamelio
+{
+	public class QuamelioMonoBehaviour : MonoBehaviour
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Quamelio
+{
+	public abstract class QuamelioScriptableObject : ScriptableObject
+	{
+	}
+}
