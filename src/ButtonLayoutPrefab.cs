@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using TMPro;
-using QuamelioUtils;
-using QuamelioUI;
 using DG.Tweening;
 
 namespace Quamelio

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using UnityEngine;
 using MEC;
-using Debug = QuamelioDebug;
+using Debug = Quamelio.QuamelioLog;
 using UnityEngine.UI;
 using UnityEngine.Networking;
 
@@ -146,6 +146,25 @@ namespace Quamelio
 
             Instantiate(quoteObject, floorObject.transform);
             PanelComponentSetup();
+        }
+
+        public void SetLoadedObjectStates(List<MaterialObjectState> objectStates)
+        {
+            if (objectStates == null) return;
+
+            foreach (var state in objectStates)
+            {
+                var t = transform.Find(state.path);
+                if (t == null) continue;
+
+                t.gameObject.SetActive(state.isActive);
+                if (!string.IsNullOrEmpty(state.materialID))
+                {
+                    var mID = t.GetComponent<MaterialID>();
+                    if (mID == null) mID = t.gameObject.AddComponent<MaterialID>();
+                    mID.SetID(state.materialID);
+                }
+            }
         }
 
         public void SetLoadedMaterialData(ElevatorStateData data)
@@ -579,7 +598,7 @@ namespace Quamelio
             }
 
             //This is to make sure in the server that the rail material is loaded on the first state
-            if (isStartState && Main.layout == LayoutType.CONTROL)
+            if (isStartState && Main.layout == Layout.Desktop)
             {
                 data.uiData.prefabType = "rail_material";
             }
@@ -629,6 +648,7 @@ namespace Quamelio
                     EventBridge.Menu.onShowHideMenu?.Invoke(typeof(NameSaveFileUI), false);
                     EventBridge.Menu.onShowHideMenu?.Invoke(typeof(SubmitSaveFileUI), false);
                     EventBridge.Server.onReloadSaves?.Invoke();
+                    if (submit) EventBridge.Server.onSuccessfulSubmission?.Invoke();
                 }, 
                 (UnityWebRequest request, string error, QuamelioWeb.JsonResult jsonResult, object callbackData) =>
                 {
@@ -641,7 +661,7 @@ namespace Quamelio
 
         private void SetCeilingSupports(BaseClassUI_SO baseSO)
         {
-            if(baseSO.optionType == Option.Ceiling || baseSO.optionType == Option.None) 
+            if(baseSO.optionType == Option.Ceiling || baseSO.optionType == Option.NA) 
             {
                 foreach (var cs in ceilingSupports)
                 {

@@ -142,7 +142,7 @@ namespace Quamelio
 
         public static class UX
         {
-            public delegate void SetBackgroundEffectUI(float power, float duration, DG.Tweening.TweenCallback onTweenDone);
+            public delegate void SetBackgroundEffectUI(float power, float duration = 0.25f, DG.Tweening.TweenCallback onTweenDone = null);
             public static SetBackgroundEffectUI onSetBackgroundEffect;
 
             public delegate void SetScrollViewFocus(UnityEngine.UI.Selectable selectable, Scroller scroller);

@@ -5,8 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using MEC;
-using Quamelio.Databinding;
-using Quamelio.Extensions;
 using TMPro;
 using UnityEngine.SceneManagement;
 

@@ -110,7 +110,7 @@ public class LoginUI : QuamelioUI
     public void OnProfileSuccess(UserProfile userProfile)
     {
         //Redundant Login Validation
-        if(Main.layout == Layout.Cabinet && !userProfile.isElevated)
+        if(Main.layout == Layout.Desktop && !userProfile.isElevated)
         {
             errorDisplayer.text = "Your account does not have access. Please contact admin.";
             if (!IsVisible())
@@ -137,7 +137,7 @@ public class LoginUI : QuamelioUI
         EventBridge.Menu.onShowSpinner.Invoke(false);
         m_PdfUI.SetupPrefabs(userQuotes);
 
-        if (Main.layout == Layout.Cabinet)
+        if (Main.layout == Layout.Desktop)
         {
             GlobalWebData.userQuotes = userQuotes;
             m_HomeUI.SetupPrefabs(userQuotes);

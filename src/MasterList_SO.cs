@@ -1,4 +1,3 @@
-using QuamelioUtils;
 using System.Collections.Generic;
 using UnityEngine;
 

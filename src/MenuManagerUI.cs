@@ -211,7 +211,7 @@ public class MenuManagerUI : QuamelioUI, IState
             }
 
         }
-        else if (Main.layout == Layout.Cabinet)
+        else if (Main.layout == Layout.Desktop)
         {
             if (PlayerPrefs.HasKey("Token"))
             {

@@ -6,7 +6,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using static QuamelioWeb;
+using static Quamelio.QuamelioWeb;
 
 namespace Quamelio
 {

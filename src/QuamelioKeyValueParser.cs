@@ -125,7 +125,7 @@ namespace Quamelio
 	   public QuamelioKeyValueResult TryGetValue(string key, out bool value, out int keyIndex)
 	   {
 		   value = false;
-		   QuamelioKeyValueResult result = TryGetValue(key, out var tempValue, out keyIndex);
+		   QuamelioKeyValueResult result = TryGetValue(key, out string tempValue, out keyIndex);
 		   if(result == QuamelioKeyValueResult.OK)
 		   {
 			   if(!bool.TryParse(tempValue, out value))
@@ -138,7 +138,7 @@ namespace Quamelio
 	   public QuamelioKeyValueResult TryGetValue(string key, out int value, out int keyIndex)
 	   {
 		   value = 0;
-		   QuamelioKeyValueResult result = TryGetValue(key, out var tempValue, out keyIndex);
+		   QuamelioKeyValueResult result = TryGetValue(key, out string tempValue, out keyIndex);
 		   if(result == QuamelioKeyValueResult.OK)
 		   {
 			   if(!int.TryParse(tempValue, out value))
@@ -151,7 +151,7 @@ namespace Quamelio
 	   public QuamelioKeyValueResult TryGetValue(string key, out float value, out int keyIndex)
 	   {
 		   value = 0f;
-		   QuamelioKeyValueResult result = TryGetValue(key, out var tempValue, out keyIndex);
+		   QuamelioKeyValueResult result = TryGetValue(key, out string tempValue, out keyIndex);
 		   if(result == QuamelioKeyValueResult.OK)
 		   {
 			   if(!float.TryParse(tempValue, out value))
@@ -164,7 +164,7 @@ namespace Quamelio
 	   public QuamelioKeyValueResult TryGetValue(string key, out Color value, out int keyIndex)
 	   {
 		   value = default;
-		   QuamelioKeyValueResult result = TryGetValue(key, out var tempValue, out keyIndex);
+		   QuamelioKeyValueResult result = TryGetValue(key, out string tempValue, out keyIndex);
 		   if(result == QuamelioKeyValueResult.OK)
 		   {
 			   if(!ColorUtility.TryParseHtmlString(tempValue, out value))

@@ -117,7 +117,7 @@ namespace Quamelio {
 
 		public static CoroutineHandle RequestJson(
 			Verb verb, string url,
-			IDictionary<string, string> headers = null,
+			IDictionary<string, string> header = null,
 			IDictionary<string, string> postData = null, List<IMultipartFormSection> formData = null,
 			object callbackData = null,
 			OnRequestSetup onSetup = null, OnRequestStart onStart = null,
@@ -126,7 +126,7 @@ namespace Quamelio {
 			string errorMapKey = "errors"
 		) {
 			return Request(verb, url,
-				headers, postData, formData, callbackData, onSetup, onStart,
+				header, postData, formData, callbackData, onSetup, onStart,
 				(request, callbackData) => {
 					object responseJson = null;
 					try {

@@ -79,6 +79,7 @@ namespace Quamelio
 
             EventBridge.Scene.onStartingConfig?.Invoke(newCab, data.isPassThrough, false);
             newCab.SetCurrentUIData(data.uiData);
+            newCab.SetLoadedObjectStates(objectMaterials);
             newCab.SetLoadedMaterialData(data);
         }
 

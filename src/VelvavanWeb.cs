@@ -262,7 +262,7 @@ namespace Quamelio
 				return parser.ComposeErrorMessage();
 			}
 			else {
-				if (user.isElevated && Main.layout == Main.Layout.Login) {
+				if (user.isElevated && Main.layout == Layout.Desktop) {
 					QuamelioLog.Log($"User has elevated permissions");
 					GetUsersList(GlobalWebData.user, (List<UserProfile> userList) => {
 						EventBridge.Server.onSetUsersList?.Invoke(userList);

@@ -1,0 +1,7 @@
+namespace Quamelio
+{
+	public enum Align
+	{
+		Left, Center, Right
+	}
+}

@@ -1,0 +1,7 @@
+namespace Quamelio
+{
+	public enum AutoFindMode
+	{
+		Self, Child, Parent, Scene, GrandChildren, ChildRecurse, GrandChildOfTopChild
+	}
+}

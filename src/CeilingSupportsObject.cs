@@ -1,0 +1,7 @@
+namespace Quamelio
+{
+    public class CeilingSupportsObject : QuamelioMonoBehaviour
+    {
+        public Option option;
+    }
+}

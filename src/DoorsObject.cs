@@ -1,0 +1,7 @@
+namespace Quamelio
+{
+    public class DoorsObject : ElevatorObjectBase
+    {
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace Quamelio
+{
+    public class KicksObject : ElevatorObjectBase
+    {
+
+    }
+}

@@ -1,0 +1,75 @@
+using UnityEngine.InputSystem;
+
+namespace Quamelio
+{
+    // The shape of the class the Input System generates from the TouchControls actions asset:
+    // the action map Touch (finger contacts and positions) and the action map NonTouch (mouse-wheel zoom).
+    public class TouchControls
+    {
+        private readonly InputAction m_Touch_PrimaryFingerContact = new InputAction("PrimaryFingerContact");
+        private readonly InputAction m_Touch_PrimaryFingerPosition = new InputAction("PrimaryFingerPosition");
+        private readonly InputAction m_Touch_SecondaryTouchContact = new InputAction("SecondaryTouchContact");
+        private readonly InputAction m_Touch_SecondaryFingerPosition = new InputAction("SecondaryFingerPosition");
+        private readonly InputAction m_NonTouch_Zoom = new InputAction("Zoom");
+
+        public TouchActions Touch => new TouchActions(this);
+        public NonTouchActions NonTouch => new NonTouchActions(this);
+
+        public void Enable()
+        {
+            Touch.Enable();
+            NonTouch.Enable();
+        }
+
+        public void Disable()
+        {
+            Touch.Disable();
+            NonTouch.Disable();
+        }
+
+        public struct TouchActions
+        {
+            private readonly TouchControls m_Wrapper;
+            public TouchActions(TouchControls wrapper) { m_Wrapper = wrapper; }
+
+            public InputAction PrimaryFingerContact => m_Wrapper.m_Touch_PrimaryFingerContact;
+            public InputAction PrimaryFingerPosition => m_Wrapper.m_Touch_PrimaryFingerPosition;
+            public InputAction SecondaryTouchContact => m_Wrapper.m_Touch_SecondaryTouchContact;
+            public InputAction SecondaryFingerPosition => m_Wrapper.m_Touch_SecondaryFingerPosition;
+
+            public void Enable()
+            {
+                PrimaryFingerContact.Enable();
+                PrimaryFingerPosition.Enable();
+                SecondaryTouchContact.Enable();
+                SecondaryFingerPosition.Enable();
+            }
+
+            public void Disable()
+            {
+                PrimaryFingerContact.Disable();
+                PrimaryFingerPosition.Disable();
+                SecondaryTouchContact.Disable();
+                SecondaryFingerPosition.Disable();
+            }
+        }
+
+        public struct NonTouchActions
+        {
+            private readonly TouchControls m_Wrapper;
+            public NonTouchActions(TouchControls wrapper) { m_Wrapper = wrapper; }
+
+            public InputAction Zoom => m_Wrapper.m_NonTouch_Zoom;
+
+            public void Enable()
+            {
+                Zoom.Enable();
+            }
+
+            public void Disable()
+            {
+                Zoom.Disable();
+            }
+        }
+    }
+}

@@ -1,0 +1,207 @@
+// Stand-in for Unity's player loop, Time and the host side of the player (UnityEngine.Host, the one class Unity lacks).
+// Not the real Unity: a single-threaded frame driven by the host (tests), on the real clock.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    internal static class PlayerLoop
+    {
+        static readonly object s_Lock = new object();
+        static readonly Queue<Action> s_Queue = new Queue<Action>();
+        internal static readonly System.Diagnostics.Stopwatch s_Clock = System.Diagnostics.Stopwatch.StartNew();
+        static double s_LastFrame;
+        internal static float s_Delta, s_UnscaledDelta, s_Time, s_UnscaledTime, s_TimeScale = 1f;
+        internal static bool s_InFrame;
+
+        internal static int frameCount { get; private set; }
+
+        // Thread-safe; the action runs at the start of the next frame, on the main thread.
+        internal static void RunOnMainThread(Action a) { lock (s_Lock) s_Queue.Enqueue(a); }
+
+        internal static void Reset()
+        {
+            lock (s_Lock) s_Queue.Clear();
+            frameCount = 0;
+            s_Clock.Restart();
+            s_LastFrame = 0;
+            s_Delta = s_UnscaledDelta = s_Time = s_UnscaledTime = 0;
+            s_TimeScale = 1f;
+        }
+
+        internal static void RunFrame()
+        {
+            if (s_InFrame) throw new InvalidOperationException("Host.RunFrame called from inside a frame.");
+            s_InFrame = true;
+            try
+            {
+                double now = s_Clock.Elapsed.TotalSeconds;
+                s_UnscaledDelta = (float)Math.Min(now - s_LastFrame, 0.1);
+                s_LastFrame = now;
+                s_Delta = s_UnscaledDelta * s_TimeScale;
+                s_Time += s_Delta;
+                s_UnscaledTime += s_UnscaledDelta;
+                frameCount++;
+
+                int n;
+                lock (s_Lock) n = s_Queue.Count;
+                for (int i = 0; i < n; i++)
+                {
+                    Action a;
+                    lock (s_Lock) a = s_Queue.Dequeue();
+                    try { a(); }
+                    catch (Exception e) when (!(e is SceneComposeException)) { Debug.LogException(e); }
+                }
+                Safe(Lifecycle.RunStarts);
+                Safe(() => Lifecycle.RunTick(m => m.FixedUpdate));
+                Safe(Coroutines.Tick);
+                Safe(global::MEC.Timing.StandInUpdate);
+                Safe(() => Lifecycle.RunTick(m => m.Update));
+                Safe(() => Lifecycle.RunTick(m => m.LateUpdate));
+                Safe(global::DG.Tweening.DOTween.StandInUpdate);
+                Safe(Coroutines.EndOfFrame);
+                Safe(Lifecycle.FlushDestroys);
+            }
+            finally { s_InFrame = false; }
+        }
+
+        static void Safe(Action phase)
+        {
+            try { phase(); }
+            catch (Exception e) when (!(e is SceneComposeException)) { Debug.LogException(e); }
+        }
+    }
+
+    // Thrown out of Host.Start/RunFrame when a registered scene's compose callback fails (a host bug, not a player error).
+    internal sealed class SceneComposeException : Exception
+    {
+        internal SceneComposeException(string scene, Exception inner) : base("Composing scene '" + scene + "' failed: " + inner.Message, inner) { }
+    }
+
+    public class Time
+    {
+        public static float deltaTime => PlayerLoop.s_Delta;
+        public static float unscaledDeltaTime => PlayerLoop.s_UnscaledDelta;
+        public static float time => PlayerLoop.s_Time;
+        public static float unscaledTime => PlayerLoop.s_UnscaledTime;
+        public static float realtimeSinceStartup => (float)PlayerLoop.s_Clock.Elapsed.TotalSeconds;
+        public static int frameCount => PlayerLoop.frameCount;
+        public static float timeScale { get => PlayerLoop.s_TimeScale; set => PlayerLoop.s_TimeScale = Math.Max(0f, value); }
+    }
+
+    public static class Host
+    {
+        static readonly Dictionary<Assembly, List<(MethodInfo method, RuntimeInitializeLoadType type)>> s_InitMethods =
+            new Dictionary<Assembly, List<(MethodInfo, RuntimeInitializeLoadType)>>();
+
+        // Build order = first-registration order; registering a name again replaces its composer.
+        public static void RegisterScene(string name, Action compose) => SceneManager.Register(name, compose);
+
+        // Quits the previous run (if any) and starts the player: [RuntimeInitializeOnLoadMethod]s around loading scene 0.
+        public static void Start()
+        {
+            if (PlayerLoop.s_InFrame) throw new InvalidOperationException("Host.Start called from inside a frame.");
+            Lifecycle.ResetWorld();
+            Coroutines.Reset();
+            SceneManager.Reset();
+            PlayerLoop.Reset();
+            Application.targetFrameRate = -1;
+            global::MEC.Timing.StandInReset();
+            global::DG.Tweening.DOTween.StandInReset();
+            Directory.CreateDirectory(Application.persistentDataPath);
+            PlayerPrefs.Reload();
+            var methods = FindInitMethods();
+            foreach (var t in new[] { RuntimeInitializeLoadType.SubsystemRegistration, RuntimeInitializeLoadType.AfterAssembliesLoaded,
+                                      RuntimeInitializeLoadType.BeforeSplashScreen, RuntimeInitializeLoadType.BeforeSceneLoad })
+                RunInit(methods, t);
+            SceneManager.LoadFirstScene();
+            RunInit(methods, RuntimeInitializeLoadType.AfterSceneLoad);
+        }
+
+        public static void RunFrame() => PlayerLoop.RunFrame();
+
+        // Runs frames (paced to Application.targetFrameRate, 60 by default) for that many real seconds; at least one frame.
+        public static void RunFrames(float seconds)
+        {
+            var sw = System.Diagnostics.Stopwatch.StartNew();
+            do PacedFrame(sw); while (sw.Elapsed.TotalSeconds < seconds);
+        }
+
+        // Runs frames until the condition holds (checked before each frame) or the timeout passes; returns the condition.
+        public static bool RunUntil(Func<bool> condition, float timeoutSeconds)
+        {
+            var sw = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (sw.Elapsed.TotalSeconds >= timeoutSeconds) return false;
+                PacedFrame(sw);
+            }
+            return true;
+        }
+
+        public static void SetPointerHits(params Collider[] hits) => Physics.StandInSetHits(hits);
+        public static void DriveInput(InputAction action, object value, InputActionPhase phase) => action.StandInDrive(value, phase);
+
+        static void PacedFrame(System.Diagnostics.Stopwatch sw)
+        {
+            var begin = sw.Elapsed.TotalSeconds;
+            PlayerLoop.RunFrame();
+            double interval = 1.0 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
+            double rest = interval - (sw.Elapsed.TotalSeconds - begin);
+            if (rest > 0) Thread.Sleep(TimeSpan.FromSeconds(rest));
+        }
+
+        static void RunInit(List<(MethodInfo method, RuntimeInitializeLoadType type)> methods, RuntimeInitializeLoadType type)
+        {
+            foreach (var (m, t) in methods)
+                if (t == type) Lifecycle.Call(null, m);
+        }
+
+        // Static parameterless methods marked [RuntimeInitializeOnLoadMethod] in the loaded assemblies that use this one
+        // (assemblies they reference are loaded first, so a project not yet touched by the tests is found too).
+        static List<(MethodInfo, RuntimeInitializeLoadType)> FindInitMethods()
+        {
+            static bool Framework(string n) => n == null || n.StartsWith("System") || n.StartsWith("Microsoft") || n == "netstandard" || n == "mscorlib";
+            var self = typeof(Object).Assembly;
+            var seen = new HashSet<string>();
+            var pending = new Queue<Assembly>(AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && !Framework(a.GetName().Name)));
+            var users = new List<Assembly>();
+            while (pending.Count > 0)
+            {
+                var asm = pending.Dequeue();
+                if (!seen.Add(asm.FullName)) continue;
+                var refs = asm.GetReferencedAssemblies();
+                if (asm != self && refs.Any(r => r.Name == self.GetName().Name)) users.Add(asm);
+                foreach (var r in refs)
+                {
+                    if (Framework(r.Name) || seen.Contains(r.FullName)) continue;
+                    try { pending.Enqueue(Assembly.Load(r)); } catch (Exception) { }
+                }
+            }
+            var result = new List<(MethodInfo, RuntimeInitializeLoadType)>();
+            foreach (var asm in users)
+            {
+                if (!s_InitMethods.TryGetValue(asm, out var list))
+                {
+                    list = new List<(MethodInfo, RuntimeInitializeLoadType)>();
+                    Type[] types;
+                    try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+                    foreach (var t in types)
+                        foreach (var m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                            if (m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>() is RuntimeInitializeOnLoadMethodAttribute a
+                                && m.GetParameters().Length == 0 && !m.ContainsGenericParameters)
+                                list.Add((m, a.loadType));
+                    s_InitMethods[asm] = list;
+                }
+                result.AddRange(list);
+            }
+            return result;
+        }
+    }
+}
