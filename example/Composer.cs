@@ -1,7 +1,6 @@
 // The start: does the Unity player's part. Composer: builds a scene's objects in code, fills the widget fields a scene
 // would have wired, and runs the [AutoFindComponent] validators once the scene is composed (the editor's part).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -40,22 +39,20 @@ namespace Velvavan.Example
             return go;
         }
 
-        public static GameObject Node(string name, Component parent) => Node(name, parent.gameObject);
+        public static GameObject Node(string name, Component parent, bool active = true) => Node(name, parent.gameObject, active);
 
         public static T Add<T>(GameObject go) where T : Component => go.AddComponent<T>();
 
         /// A page: its own object with a CanvasGroup (hidden unless visible) and the page component.
-        public static T Page<T>(Component parent, bool visible = false, string name = null) where T : Component
+        public static T Page<T>(Component parent = null, bool visible = false) where T : Component
         {
-            var go = Node(name ?? typeof(T).Name, parent != null ? parent.gameObject : null, rect: true);
+            var go = Node(typeof(T).Name, parent != null ? parent.gameObject : null, rect: true);
             var group = go.AddComponent<CanvasGroup>();
             group.alpha = visible ? 1f : 0f;
             group.interactable = visible;
             group.blocksRaycasts = visible;
             return go.AddComponent<T>();
         }
-
-        public static T Page<T>(GameObject parent, bool visible = false, string name = null) where T : Component => Page<T>(parent != null ? parent.transform : null, visible, name);
 
         /// A widget made by hand: a child named after the owner's field, with the component, set into that field.
         public static T Widget<T>(Component owner, string field) where T : Component
@@ -114,7 +111,7 @@ namespace Velvavan.Example
                 else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
                 else if (WidgetTypes.Contains(f.FieldType) && !f.IsDefined(typeof(QuamelioValidateAttribute), true))
                 {
-                    var child = Node(f.Name, c.gameObject, rect: true);
+                    var child = Node(f.Name, c.gameObject, active: !f.Name.Contains("Mobile"), rect: true); // the Desktop layout runs here
                     object value = f.FieldType == typeof(GameObject) ? child
                         : f.FieldType == typeof(Transform) ? child.transform
                         : AddComponent(child, f.FieldType);

@@ -24,12 +24,12 @@ namespace Velvavan.Example
             AddComponent(Node("nameText", userClient), typeof(TMP_Text));
 
             // The menu manager (shown) and its pages (hidden until the code shows them).
-            var manager = Page<MenuManagerUI>((Component)null, visible: true);
+            var manager = Page<MenuManagerUI>(visible: true);
             Page<LoginUI>(manager);
             Page<WelcomeUI>(manager);
             Page<ResetPasswordUI>(manager);
             var hub = Page<HomeHubUI>(manager);
-            var pages = Node("Pages", hub); // the hub's top child: its pages are the children of it
+            var pages = Node("Pages", hub).transform; // the hub's top child: its pages are the children of it
             var home = Page<HomeUI>(pages);
             Set(home, "savePrefab", saveFileAlt.gameObject);
             Set(Add<NotificationsController>(Node("NotificationsController", home)), "notificationPrefab", notification.gameObject);
@@ -45,10 +45,10 @@ namespace Velvavan.Example
             Page<SettingsUI>(pages);
             // The resume buttons sit in a holder: the hub shows or hides the button's parent.
             Set(hub, "resumeButton_Desktop", Add<Button>(Node("resumeButton_Desktop", Node("Resume_Desktop", hub))));
-            Set(hub, "resumeButton_Mobile", Add<Button>(Node("resumeButton_Mobile", Node("Resume_Mobile", hub))));
+            Set(hub, "resumeButton_Mobile", Add<Button>(Node("resumeButton_Mobile", Node("Resume_Mobile", hub, active: false))));
 
             // The footer: the hub's tab toggles under a ToggleGroup.
-            var footer = Page<FooterMenuUI>((Component)null);
+            var footer = Page<FooterMenuUI>();
             Add<ToggleGroup>(footer.gameObject);
             foreach (var tab in new[] { "homeToggle_Desktop", "myPdfToggle_Desktop", "clientPdfToggle_Desktop", "userToggle_Desktop", "settingsToggle_Desktop" })
                 Set(hub, tab, Add<Toggle>(Node(tab, footer)));

@@ -224,7 +224,7 @@ namespace Velvavan.Example
             }
         }
 
-        /// Each visible page (shown and active) by path, with its texts, inputs, toggles and other widgets below it.
+        /// Each visible page (shown, active, and not inside a hidden page) by path, with its texts, inputs, toggles and other widgets below it.
         public static string Show()
         {
             var text = new StringBuilder();
@@ -232,11 +232,13 @@ namespace Velvavan.Example
             return text.Length > 0 ? text.ToString().TrimEnd() : "(no visible page)";
         }
 
+        // A page inside a hidden page is not seen (its CanvasGroup alpha multiplies with the outer one), so the walk stops there.
         static void ShowPages(Transform t, StringBuilder text)
         {
             if (!t.gameObject.activeInHierarchy) return;
-            if (t.TryGetComponent(out QuamelioUI page) && page.IsVisible())
+            if (t.TryGetComponent(out QuamelioUI page))
             {
+                if (!page.IsVisible()) return;
                 text.AppendLine(PathOf(t));
                 ShowWidgets(t, text);
             }

@@ -22,7 +22,7 @@ namespace Velvavan.Example
         internal static void Init()
         {
             Add<EventSystem>(Node("EventSystem"));
-            Page<SpinnerUI>((Component)null);
+            Page<SpinnerUI>();
             var rig = Node("CameraRig");
             Add<CameraReference>(rig);
             Add<Camera>(Node("Main Camera", rig));

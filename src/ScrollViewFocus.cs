@@ -46,7 +46,7 @@ namespace Quamelio
             }
 
             // Place the content so that the item's centre lands on the view's centre.
-            RectTransform view = scrollRect.transform as RectTransform;
+            RectTransform view = scrollRect.viewport != null ? scrollRect.viewport : scrollRect.transform as RectTransform;
             Vector2 viewCentre = view != null ? view.rect.center : Vector2.zero;
             Vector2 centredPosition = viewCentre - itemCentre;
 

@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Metadata;
+using System.Reflection.PortableExecutable;
 using System.Threading;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
@@ -163,26 +165,27 @@ namespace UnityEngine
                 if (t == type) Lifecycle.Call(null, m);
         }
 
-        // Static parameterless methods marked [RuntimeInitializeOnLoadMethod] in the loaded assemblies that use this one
-        // (assemblies they reference are loaded first, so a project not yet touched by the tests is found too).
+        // Static parameterless methods marked [RuntimeInitializeOnLoadMethod] in the assemblies that use this one: those loaded,
+        // and those beside the program (as Unity loads every script assembly), so a project not yet touched is found too.
         static List<(MethodInfo, RuntimeInitializeLoadType)> FindInitMethods()
         {
-            static bool Framework(string n) => n == null || n.StartsWith("System") || n.StartsWith("Microsoft") || n == "netstandard" || n == "mscorlib";
-            var self = typeof(Object).Assembly;
-            var seen = new HashSet<string>();
-            var pending = new Queue<Assembly>(AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && !Framework(a.GetName().Name)));
-            var users = new List<Assembly>();
-            while (pending.Count > 0)
+            var self = typeof(Object).Assembly.GetName().Name;
+            var users = AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => !a.IsDynamic && a.GetReferencedAssemblies().Any(r => r.Name == self)).ToList();
+            foreach (var path in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
             {
-                var asm = pending.Dequeue();
-                if (!seen.Add(asm.FullName)) continue;
-                var refs = asm.GetReferencedAssemblies();
-                if (asm != self && refs.Any(r => r.Name == self.GetName().Name)) users.Add(asm);
-                foreach (var r in refs)
+                try
                 {
-                    if (Framework(r.Name) || seen.Contains(r.FullName)) continue;
-                    try { pending.Enqueue(Assembly.Load(r)); } catch (Exception) { }
+                    using (var pe = new PEReader(File.OpenRead(path)))
+                    {
+                        if (!pe.HasMetadata) continue;
+                        var md = pe.GetMetadataReader();
+                        if (!md.IsAssembly || !md.AssemblyReferences.Any(h => md.GetString(md.GetAssemblyReference(h).Name) == self)) continue;
+                    }
+                    var name = AssemblyName.GetAssemblyName(path);
+                    if (!users.Any(a => a.GetName().Name == name.Name)) users.Add(Assembly.Load(name));
                 }
+                catch (Exception) { }
             }
             var result = new List<(MethodInfo, RuntimeInitializeLoadType)>();
             foreach (var asm in users)

@@ -94,7 +94,8 @@ namespace UnityEngine.SceneManagement
                 LoadNow(data, mode);
                 op.Complete();
             }
-            PlayerLoop.RunOnMainThread(Activate);
+            // Loading takes two frames, so the scenes already loaded run their Starts before it ends.
+            PlayerLoop.RunOnMainThread(() => PlayerLoop.RunOnMainThread(Activate));
             return op;
         }
 
