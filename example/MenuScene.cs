@@ -17,6 +17,8 @@ namespace Velvavan.Example
             var prefabs = Node("Prefabs", active: false, rect: true);
             var saveFile = Add<SaveFilePrefab>(Node("SaveFilePrefab", prefabs));
             Widget<TMP_InputField>(saveFile, "renameInput").gameObject.SetActive(false); // shown by its rename button
+            Label(saveFile, "submitted", "Submitted");
+            Label(saveFile, "notSubmitted", "Not submitted");
             var saveFileAlt = Add<SaveFilePrefab_Alt>(Node("SaveFilePrefab_Alt", prefabs));
             var notification = Add<NotificationPrefab>(Node("NotificationPrefab", prefabs));
             var userClient = Add<UserClient_Prefab>(Node("UserClient_Prefab", prefabs));
@@ -35,7 +37,10 @@ namespace Velvavan.Example
             Set(Add<NotificationsController>(Node("NotificationsController", home)), "notificationPrefab", notification.gameObject);
             var pdf = Page<PdfUI>(pages);
             Set(pdf, "savePrefab", saveFile.gameObject);
-            Set(pdf, "submitSaveFileUI", Page<SubmitSaveFileUI>(pdf));
+            var submit = Page<SubmitSaveFileUI>(pdf);
+            Set(pdf, "submitSaveFileUI", submit);
+            Widget<Toggle>(submit, "m_RememberForFutureDesigns").isOn = true; // on, as PdfUI starts: details remembered
+            Label(pdf, "guestModeSaveData", "Guest mode: log in to save designs and see them here.");
             Set(pdf, "successfulSubmissionUI", Page<SuccessfulSubmissionUI>(pdf));
             Widget<TMP_Dropdown>(pdf, "m_SortBy").options = new List<TMP_Dropdown.OptionData> {
                 new() { text = "Name A-Z" }, new() { text = "Name Z-A" }, new() { text = "Newest" }, new() { text = "Oldest" } };
@@ -52,6 +57,14 @@ namespace Velvavan.Example
             Add<ToggleGroup>(footer.gameObject);
             foreach (var tab in new[] { "homeToggle_Desktop", "myPdfToggle_Desktop", "clientPdfToggle_Desktop", "userToggle_Desktop", "settingsToggle_Desktop" })
                 Set(hub, tab, Add<Toggle>(Node(tab, footer)));
+        }
+
+        // An object the code shows or hides (a GameObject field), with its label.
+        static void Label(Component owner, string field, string text)
+        {
+            var label = (TMP_Text)AddComponent(Node(field, owner), typeof(TMP_Text));
+            label.text = text;
+            Set(owner, field, label.gameObject);
         }
     }
 }

@@ -35,16 +35,18 @@ namespace Velvavan.Example
             Host.RegisterScene(Main.design, () => Composer.Compose(Scenes.Design));
         }
 
-        /// Starts the portal (unless one is named), the player, and runs frames until the login page shows.
+        /// Starts the portal (unless one is named), the player, and runs frames until the login page (or, for a remembered log in, the home hub) shows.
         public static void Start(float timeoutSeconds = 30f)
         {
             HasQuit = false;
             StartPortal();
             RegisterScenes();
             Host.Start();
-            if (!Host.RunUntil(() => UnityEngine.Object.FindObjectOfType<LoginUI>() is LoginUI login && login != null && login.IsVisible(), timeoutSeconds))
+            if (!Host.RunUntil(() => Shown<LoginUI>() || Shown<HomeHubUI>(), timeoutSeconds))
                 throw new TimeoutException($"The login page did not show within {timeoutSeconds} s.");
         }
+
+        static bool Shown<T>() where T : QuamelioUI => UnityEngine.Object.FindObjectOfType<T>() is T page && page != null && page.IsVisible();
 
         public static void StartPortal()
         {
@@ -229,6 +231,7 @@ namespace Velvavan.Example
         {
             var text = new StringBuilder();
             foreach (var root in Roots()) ShowPages(root.transform, text);
+            Scenes.ShowDesign(text); // the shown cabinet, quote data and camera (DesignScene.cs)
             return text.Length > 0 ? text.ToString().TrimEnd() : "(no visible page)";
         }
 
@@ -266,6 +269,7 @@ namespace Velvavan.Example
             if (t.TryGetComponent(out Slider slider)) return $"slider   {path} = {slider.value.ToString(CultureInfo.InvariantCulture)}";
             if (t.TryGetComponent(out Button _)) return $"button   {path}";
             if (t.TryGetComponent(out TMP_Text label)) return $"text     {path} = \"{label.text}\"";
+            if (t.TryGetComponent(out Image image) && image.sprite != null) return $"image    {path} = {image.sprite.rect.width}x{image.sprite.rect.height}";
             return null;
         }
 

@@ -22,7 +22,7 @@ namespace Velvavan.Example
             try
             {
                 Player.Start();
-                Console.WriteLine("The login page shows. Commands: " + Player.Commands);
+                Console.WriteLine("The first page shows. Commands: " + Player.Commands);
                 while (!Player.HasQuit)
                 {
                     if (lines.TryTake(out var line))

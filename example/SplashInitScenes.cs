@@ -25,10 +25,10 @@ namespace Velvavan.Example
             Page<SpinnerUI>();
             var rig = Node("CameraRig");
             Add<CameraReference>(rig);
-            Add<Camera>(Node("Main Camera", rig));
+            Add<Camera>(Node("Main Camera", rig)).transform.localPosition = new Vector3(0f, 0f, -4f); // between CabinetControls' zoom limits
         }
 
-        // Design: composed by its own file (DesignScene.cs implements ComposeDesign); empty until then.
+        // Design: composed by its own file (DesignScene.cs implements ComposeDesign).
         internal static void Design() => ComposeDesign();
 
         static partial void ComposeDesign();

@@ -95,7 +95,7 @@ public class LoginUI : QuamelioUI
             PlayerPrefs.Save();
             if (GlobalWebData.isGuest)
             {
-                VelvavanWeb.GetNotificationsAll(user, false, OnNotificationsSuccess, ErrorHandler);
+                VelvavanWeb.GetNotificationsAll(user, GlobalWebData.isGuest, OnNotificationsSuccess, ErrorHandler);
                 EventBridge.Menu.onShowSpinner.Invoke(false);
                 m_MenuManagerUI.AddToPageStack(m_HomeHubUI);
                 m_FooterUI.Show();

@@ -11,7 +11,7 @@ namespace Quamelio
 	/// </summary>
 	public static class QuamelioSceneManager
 	{
-		public readonly static string s_Tag = QuamelioLog.MakeTag("QuamelioSceneManager", "C3E3D5");//color parsed from HTML "Scene Manager Tan" 
+		public readonly static string s_Tag = QuamelioLog.MakeTag("C3E3D5", "QuamelioSceneManager");//color parsed from HTML "Scene Manager Tan" 
 
 		public static event UnityAction<Scene> sceneUnloading;
 

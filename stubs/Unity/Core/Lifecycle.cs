@@ -1,5 +1,5 @@
 // Stand-in for Unity's object lifecycle (no public Unity type). Not the real Unity: sends Awake/OnEnable/Start/Update/LateUpdate/
-// FixedUpdate/OnDisable/OnDestroy/OnApplicationQuit by reflection (most-derived declaration, private ones of base classes too),
+// FixedUpdate/OnGUI/OnDisable/OnDestroy/OnApplicationQuit by reflection (most-derived declaration, private ones of base classes too),
 // creates components, and destroys objects at the end of the frame.
 using System;
 using System.Collections;
@@ -16,12 +16,12 @@ namespace UnityEngine
     {
         internal sealed class Messages
         {
-            public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy, OnApplicationQuit;
+            public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnGUI, OnDisable, OnDestroy, OnApplicationQuit;
             public bool ticks;
         }
 
         static readonly ConcurrentDictionary<Type, Messages> s_Messages = new ConcurrentDictionary<Type, Messages>();
-        static readonly List<Component> s_Ticking = new List<Component>();      // enabled components with Update/LateUpdate/FixedUpdate
+        static readonly List<Component> s_Ticking = new List<Component>();      // enabled components with Update/LateUpdate/FixedUpdate/OnGUI
         static readonly List<Component> s_PendingStart = new List<Component>();
         static readonly List<Object> s_PendingDestroy = new List<Object>();
         static readonly List<ScriptableObject> s_ScriptableObjects = new List<ScriptableObject>();
@@ -40,10 +40,10 @@ namespace UnityEngine
             var r = new Messages
             {
                 Awake = Find("Awake"), OnEnable = Find("OnEnable"), Start = Find("Start"), Update = Find("Update"),
-                LateUpdate = Find("LateUpdate"), FixedUpdate = Find("FixedUpdate"), OnDisable = Find("OnDisable"),
+                LateUpdate = Find("LateUpdate"), FixedUpdate = Find("FixedUpdate"), OnGUI = Find("OnGUI"), OnDisable = Find("OnDisable"),
                 OnDestroy = Find("OnDestroy"), OnApplicationQuit = Find("OnApplicationQuit"),
             };
-            r.ticks = r.Update != null || r.LateUpdate != null || r.FixedUpdate != null;
+            r.ticks = r.Update != null || r.LateUpdate != null || r.FixedUpdate != null || r.OnGUI != null;
             return r;
         });
 

@@ -67,6 +67,7 @@ namespace UnityEngine
                 Safe(() => Lifecycle.RunTick(m => m.Update));
                 Safe(() => Lifecycle.RunTick(m => m.LateUpdate));
                 Safe(global::DG.Tweening.DOTween.StandInUpdate);
+                Safe(() => Lifecycle.RunTick(m => m.OnGUI));
                 Safe(Coroutines.EndOfFrame);
                 Safe(Lifecycle.FlushDestroys);
             }
@@ -149,6 +150,8 @@ namespace UnityEngine
 
         public static void SetPointerHits(params Collider[] hits) => Physics.StandInSetHits(hits);
         public static void DriveInput(InputAction action, object value, InputActionPhase phase) => action.StandInDrive(value, phase);
+        public static void DriveAnimatorState(Animator animator, StateMachineBehaviour state, bool enter) => animator.StandInStateEvent(state, enter);
+        public static void DriveAnimationEvents(Animator animator, AnimationClip clip, float time) => animator.StandInClipEvents(clip, time);
 
         static void PacedFrame(System.Diagnostics.Stopwatch sw)
         {

@@ -1,8 +1,9 @@
 // Stand-in for Unity's animation (UnityEngine.Animator, AnimatorStateInfo, Motion, AnimationClip, AnimationEvent,
 // RuntimeAnimatorController, StateMachineBehaviour). Plain: nothing is animated; the Animator keeps the last played state
-// and its parameters as data.
+// and its parameters as data; the host raises its state events and clip events (Host.DriveAnimatorState/DriveAnimationEvents).
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Text;
 
 namespace UnityEngine
@@ -156,5 +157,37 @@ namespace UnityEngine
         public int GetInteger(string name) => GetInteger(StringToHash(name));
         public int GetInteger(int id) => m_Parameters.TryGetValue(id, out var v) && v is int i ? i : 0;
         public void Rebind() { m_States.Clear(); m_Parameters.Clear(); }
+
+        // Host side: the behaviour of the current state (layer 0) hears it entered or left.
+        internal void StandInStateEvent(StateMachineBehaviour state, bool enter)
+        {
+            if (enter) state.OnStateEnter(this, GetCurrentAnimatorStateInfo(0), 0);
+            else state.OnStateExit(this, GetCurrentAnimatorStateInfo(0), 0);
+        }
+
+        // Host side: the clip, playing in the current state, reaches that time: each of its events there is sent to this object's
+        // components as Unity sends it (the method by name, with the event or no argument).
+        internal void StandInClipEvents(AnimationClip clip, float time)
+        {
+            foreach (var e in clip.events)
+            {
+                if (Math.Abs(e.time - time) > 1e-4f) continue;
+                e.animatorStateInfo = GetCurrentAnimatorStateInfo(0);
+                bool received = false;
+                foreach (var c in GetComponents<MonoBehaviour>())
+                    for (var t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                    {
+                        var m = t.GetMethod(e.functionName, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                        var ps = m?.GetParameters();
+                        if (ps == null || ps.Length > 1 || ps.Length == 1 && ps[0].ParameterType != typeof(AnimationEvent)) continue;
+                        received = true;
+                        try { m.Invoke(c, ps.Length == 1 ? new object[] { e } : null); }
+                        catch (TargetInvocationException x) { Debug.LogException(x.InnerException ?? x); }
+                        break;
+                    }
+                if (!received && e.messageOptions == SendMessageOptions.RequireReceiver)
+                    Debug.LogError($"AnimationEvent '{e.functionName}' on animation '{clip.name}' has no receiver!");
+            }
+        }
     }
 }
