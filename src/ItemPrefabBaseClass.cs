@@ -116,7 +116,7 @@ namespace Quamelio
         //Check the budget to see if it sets active or inactive.
         public bool BudgetAccepted( Budget budgetIn )
         {
-            if ( budgetIn == Budget.None ) { return true; }
+            if ( budgetIn == Budget.None || budgetIn == Budget.All ) { return true; }
             if ( budgetIn == Budget.Low )
             {
                 QuamelioLog.Log( $"This item's budget is {budgetToExclude}" );

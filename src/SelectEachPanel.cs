@@ -197,7 +197,7 @@ namespace Quamelio
 
             if (m_QuoteText == null)
             {
-                m_QuoteText = GetComponentInChildren<QuoteText>();
+                m_QuoteText = GetComponentInChildren<QuoteText>(true);
             }
 
             foreach (BaseClassUI_SO SO in menu.panelTextures)

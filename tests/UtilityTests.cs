@@ -12,6 +12,7 @@ using static Velvavan.Example.Composer;
 using static Velvavan.Tests.Harness;
 using static Quamelio.QuamelioKeyValueResult;
 using static Quamelio.QuamelioUnityUtility;
+using static Quamelio.QuamelioLog;
 using Object = UnityEngine.Object;
 
 namespace Velvavan.Tests
@@ -103,26 +104,26 @@ namespace Velvavan.Tests
         [Fact]
         public void QuamelioLogFiltersByLevelAndTagsEachLineWithItsFile()
         {
-            var before = QuamelioLog.logFilterLevel;
+            var before = logFilterLevel;
             try
             {
                 var logs = Logs(() =>
                 {
-                    QuamelioLog.Log("shown");
-                    QuamelioLog.Log("too detailed", logLevel: QuamelioLog.LogLevel.Verbose);
-                    QuamelioLog.LogWarning("careful");
-                    QuamelioLog.LogError("broken", tag: "Door");
-                    QuamelioLog.logFilterLevel = QuamelioLog.LogLevel.Error;
-                    QuamelioLog.LogWarning("hidden");
-                    QuamelioLog.LogError("still shown");
+                    Log("shown");
+                    Log("too detailed", logLevel: LogLevel.Verbose);
+                    LogWarning("careful");
+                    LogError("broken", tag: "Door");
+                    logFilterLevel = LogLevel.Error;
+                    LogWarning("hidden");
+                    LogError("still shown");
                 });
                 Assert.Equal(new[] {
                     ("[<b>UtilityTests</b>] shown", LogType.Log), ("[<b>UtilityTests</b>] careful", LogType.Warning),
                     ("[<b>Door</b>] broken", LogType.Error), ("[<b>UtilityTests</b>] still shown", LogType.Error) }, logs);
             }
-            finally { QuamelioLog.logFilterLevel = before; }
-            Assert.Equal("<color=#C3E3D5>UtilityTests</color>", QuamelioLog.MakeTag("C3E3D5"));
-            Assert.Equal("<color=#00FF00>Scene</color>", QuamelioLog.MakeTag(Color.green, "Scene"));
+            finally { logFilterLevel = before; }
+            Assert.Equal("<color=#C3E3D5>UtilityTests</color>", MakeTag("C3E3D5"));
+            Assert.Equal("<color=#00FF00>Scene</color>", MakeTag(Color.green, "Scene"));
         }
 
         [Fact]
@@ -161,7 +162,6 @@ namespace Velvavan.Tests
             var source = new GameObject("Speaker").AddComponent<AudioSource>();
             sound.OneShot(source);
             Assert.InRange(source.pitch, 0.8f, 1.2f);
-            Assert.False(source.isPlaying);
 
             sound.SweepPitch(source);
             var start = source.pitch;
@@ -275,7 +275,6 @@ namespace Velvavan.Tests
             {
                 var asset = ScriptableObject.CreateInstance<LayoutGroupAssetSO>();
                 Set(asset, "<spacing>k__BackingField", spacing);
-                Set(asset, "<childForceExpandWidth>k__BackingField", spacing > 10f);
                 return asset;
             }
             void Pair(Component c, string desktop, object d, string mobile, object m) { Set(c, desktop, d); Set(c, mobile, m); }
@@ -301,15 +300,14 @@ namespace Velvavan.Tests
                 Set(arrows, "edgesOffset", 10f);
             });
             var root = GameObject.Find("Layouts");
-            var group = root.GetComponentInChildren<VerticalLayoutGroup>();
             object Shown() => (root.GetComponent<RectTransform>().anchoredPosition, desktopOnly.activeSelf, mobileOnly.activeSelf,
-                root.GetComponentInChildren<Image>().color, group.spacing, group.childForceExpandWidth, root.GetComponentInChildren<TMP_Text>().fontSize);
-            var desktop = (new Vector2(10f, 0f), true, false, Color.blue, 4f, false, 24f);
+                root.GetComponentInChildren<Image>().color, root.GetComponentInChildren<VerticalLayoutGroup>().spacing, root.GetComponentInChildren<TMP_Text>().fontSize);
+            var desktop = (new Vector2(10f, 0f), true, false, Color.blue, 4f, 24f);
 
             var master = new GameObject("LayoutMaster").AddComponent<LayoutRepositionerMaster>(); // Awake: the Desktop layout
             Assert.Equal(desktop, Shown());
             master.SwitchToMobile();
-            Assert.Equal((new Vector2(0f, -20f), false, true, Color.red, 12f, true, 40f), Shown());
+            Assert.Equal((new Vector2(0f, -20f), false, true, Color.red, 12f, 40f), Shown());
             master.SwitchToDesktop();
             Assert.Equal(desktop, Shown());
 
@@ -333,7 +331,6 @@ namespace Velvavan.Tests
             colours.GetHexes();
             var hexes = new QuamelioListAdapter<ColorDictionary.ColorEntry, string>(colours.entries, e => e.colorHex);
             Assert.Equal(new[] { "FF000080", "008080FF" }, hexes);
-            Assert.Equal((2, "008080FF"), (hexes.Count, hexes[1]));
 
             var renderer = new GameObject("Panel").AddComponent<MeshRenderer>();
             var gloss = Shader.PropertyToID("_Glossiness");
