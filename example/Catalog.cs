@@ -40,41 +40,35 @@ namespace Velvavan.Example
 
         public Catalog()
         {
-            foreach (var (k, v) in new (string, object)[] {
-                ("footerLabels", new List<string> { "Undo", "Redo", "Clear" }),
+            Props(Details, ("footerLabels", new List<string> { "Undo", "Redo", "Clear" }),
                 ("handrailDetailsTitle", "Handrails and bumpers"), ("handrailShapeOptionData", Options(Rails)), ("lowBudgetHandrailShapeOptionData", Options(Rails, 1)),
                 ("bumperShapeOptionData", Options(Bumpers)), ("lowBudgetBumperShapeOptionData", Options(Bumpers, 2)),
                 ("ceilingDetailsTitle", "Ceiling"), ("ceilingOptionData", Options(Ceilings)), ("lowBudgetCeilingOptionData", Options(Ceilings, 2)),
                 ("lightingOptionData", Options(new[] { "Spot lights", "Spot and perimeter", "Perimeter only" })),
-                ("panelDetailsTitle", "Wall panels"), ("flooringDetailsTitle", "Flooring"), ("flooringSubTitle", "Baseboards and vents") })
-                Prop(Details, k, v);
-            Prop(Outline, "outlineColors", new[] { Color.green, Color.yellow }.Select(c => With(Asset<ColorFieldSO>("OutlineColor"), "value", c)).ToArray());
-            Prop(Outline, "outlineAnims", new[] { (0f, 1f), (1f, 0f), (1f, 0f) }.Select(a => With(Asset<AnimationCurveFieldSO>("OutlineAnim"), "value",
-                AnimationCurve.EaseInOut(0f, a.Item1, 1f, a.Item2))).ToArray());
-            Prop(Outline, "outlineMaterial", Blank<Material>("Outline"));
-            Prop(Outline, "outlineWidth", 6f);
-            Prop(NewCab, "title", "New cabinet"); Prop(NewCab, "buttonLabel", "Start customizing");
-            Prop(ChangeCab, "title", "Change cabinet details"); Prop(ChangeCab, "buttonLabel", "Save changes");
+                ("panelDetailsTitle", "Wall panels"), ("flooringDetailsTitle", "Flooring"), ("flooringSubTitle", "Baseboards and vents"));
+            // The selection outline: its colours (selected, flashed), its animations (widen, narrow, flash) and width.
+            Props(Outline, ("outlineColors", new[] { Color.green, Color.yellow }.Select(c => Props(Asset<ColorFieldSO>("OutlineColor"), ("value", c))).ToArray()),
+                ("outlineAnims", new[] { 1f, 0f, 0f }.Select(a => Props(Asset<AnimationCurveFieldSO>("OutlineAnim"), ("value", AnimationCurve.EaseInOut(0f, 1f - a, 1f, a)))).ToArray()),
+                ("outlineMaterial", Blank<Material>("Outline")), ("outlineWidth", 6f));
+            Props(NewCab, ("title", "New cabinet"), ("buttonLabel", "Start customizing"));
+            Props(ChangeCab, ("title", "Change cabinet details"), ("buttonLabel", "Save changes"));
             // The eight pictures of a quote in CreateQuote's order; the flat ones look straight at one surface, orthographic, on its layer.
             var views = new[] { ("cover", 15f, 30f, ""), ("front", 0f, 0f, ""), ("back", 0f, 180f, ""), ("flat_back", 0f, 180f, "BackMask"),
                 ("flat_left", 0f, 90f, "LeftMask"), ("flat_right", 0f, -90f, "RightMask"), ("flat_ceiling", -90f, 0f, "CeilingMask"), ("flat_floor", 90f, 0f, "FloorMask") };
             foreach (var (name, pitch, yaw, layer) in views)
-            {
-                var shot = Asset<ScreenShotPropertiesSO>(name);
-                foreach (var (k, v) in new (string, object)[] { ("filename", name), ("cameraAnchorRotation", Quaternion.Euler(pitch, yaw, 0f)),
+                Shots.Add(Props(Asset<ScreenShotPropertiesSO>(name), ("filename", name), ("cameraAnchorRotation", Quaternion.Euler(pitch, yaw, 0f)),
                     ("cameraAnchorPosition", Vector3.zero), ("cameraLayerMask", (LayerMask)(layer == "" ? -1 : LayerMask.GetMask(layer))),
-                    ("isOrthographic", layer != ""), ("orthographicSize", 1.5f), ("screenshotWidth", name == "cover" ? 800 : 512), ("screenshotHeight", 512) })
-                    Prop(shot, k, v);
-                Shots.Add(shot);
-            }
+                    ("isOrthographic", layer != ""), ("orthographicSize", 1.5f), ("screenshotWidth", name == "cover" ? 800 : 512), ("screenshotHeight", 512)));
         }
-
-        public List<T> Of<T>(List<BaseClassUI_SO> items) => items.Cast<T>().ToList();
 
         /// Sets an auto-property with a private setter (its backing field), as an asset holds it.
         public static void Prop(object target, string property, object value) => Set(target, $"<{property}>k__BackingField", value);
 
-        static T With<T>(T target, string property, object value) { Prop(target, property, value); return target; }
+        static T Props<T>(T target, params (string property, object value)[] values)
+        {
+            foreach (var (property, value) in values) Prop(target, property, value);
+            return target;
+        }
 
         static T Asset<T>(string name) where T : ScriptableObject
         {
@@ -98,9 +92,7 @@ namespace Velvavan.Example
             item.label_UI = p[1];
             item.optionType = p.Length > 2 ? Enum.Parse<Option>(p[2]) : option;
             item.budgetToExclude = p.Length > 3 ? Enum.Parse<Budget>(p[3]) : Budget.None;
-            Prop(item, "material", Blank<Material>(p[1]));
-            Prop(item, "icon", Blank<Sprite>(p[1]));
-            return (BaseClassUI_SO)item;
+            return (BaseClassUI_SO)Props(item, ("material", Blank<Material>(p[1])), ("icon", Blank<Sprite>(p[1])));
         }).ToList();
 
         // The labels of the options as dropdown options, without the one at `skip` (a low-budget list).

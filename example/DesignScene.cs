@@ -24,9 +24,7 @@ namespace Velvavan.Example
             var c = new Catalog();
             var prefabs = Node("Prefabs", active: false, rect: true); // templates: their clones come out active
             var quote = Node("QuoteText", prefabs);
-            var quoteText = Add<QuoteText>(quote);
-            Set(quoteText, "m_Text", AddComponent(quote, typeof(TMP_Text)));
-            Set(quoteText, "m_Rect", quote.transform);
+            Fill(Add<QuoteText>(quote), ("m_Text", AddComponent(quote, typeof(TMP_Text))), ("m_Rect", quote.transform)); // as the prefab holds them
 
             var selection = Add<SelectionManager>(Node("SelectionManager"));
             Set(selection, "panelPropertiesSO", c.Outline);
@@ -37,9 +35,7 @@ namespace Velvavan.Example
             Add<MaskingTransforms>(Node("MaskingTransforms"));
             Set(Add<CabinetControls>(Node("CabinetControls")), "zoomLensCurve", AnimationCurve.Linear(-7.5f, 70f, -1.2f, 40f));
             Add<InputIgnore>(Node("CabinetView", rect: true));
-            var shots = Add<ScreenShotManager>(Node("ScreenShotManager"));
-            Set(shots, "screenShotProperties", c.Shots);
-            Set(shots, "flatMaterial", c.Flat);
+            Fill(Add<ScreenShotManager>(Node("ScreenShotManager")), ("screenShotProperties", c.Shots), ("flatMaterial", c.Flat));
             Add<LayoutRepositionerMaster>(Node("LayoutRepositionerMaster"));
 
             // The design menu: hidden until a customization starts; its pages.
@@ -77,23 +73,16 @@ namespace Velvavan.Example
             Set(setup, "optionsHolder", options);
             foreach (var f in "cladDoor cladFrontReturn cladTransom cladDoorPosts includePins includeProtectivePads floor noFloor supplyOnly supplyInstall".Split())
                 Set(setup, f + "Toggle", Toggle(f + "Toggle", options.transform, null, f == "floor" || f == "supplyOnly"));
-            foreach (var (f, v) in new (string, object)[] { ("additionalDetailsSO", c.Additional), ("newCabinetDetails", c.NewCab), ("changeCabinetDetails", c.ChangeCab),
-                ("startingPageToShow", panel), ("allPages", new List<QuamelioUI> { panel, ceiling, rail, floor }),
-                ("cab2500R", cabs[0]), ("cab2500T", cabs[1]), ("cab3500R", cabs[2]), ("cab3500T", cabs[3]) })
-                Set(setup, f, v);
+            Fill(setup, ("additionalDetailsSO", c.Additional), ("newCabinetDetails", c.NewCab), ("changeCabinetDetails", c.ChangeCab), ("startingPageToShow", panel),
+                ("allPages", new List<QuamelioUI> { panel, ceiling, rail, floor }), ("cab2500R", cabs[0]), ("cab2500T", cabs[1]), ("cab3500R", cabs[2]), ("cab3500T", cabs[3]));
 
             // Detail pages: the option assets their widgets choose between; the rail toggles start as the cabinet does (rails on).
-            Set(rail, "handrailShapes", c.Of<HandrailDetailsSO>(c.Rails));
-            Set(rail, "bumperShapes", c.Of<BumperDetailsSO>(c.Bumpers));
+            Fill(rail, ("handrailShapes", Of<HandrailDetailsSO>(c.Rails)), ("bumperShapes", Of<BumperDetailsSO>(c.Bumpers)));
             var positions = "railSide railBack railBent bumperSide bumperBack bumperBent".Split();
             for (int i = 0; i < positions.Length; i++) Set(rail, positions[i] + "Position", c.Positions[i]);
             foreach (var f in positions.Take(3)) Widget<Toggle>(rail, f + "Toggle").isOn = true;
-            Set(ceiling, "ceilingTypes", c.Of<CeilingDetailsSO>(c.Ceilings));
-            Set(ceiling, "spotLights", c.Lights[0]);
-            Set(ceiling, "perimeterLights", c.Lights[1]);
-            Set(floor, "kicksOfChoice", c.Of<KicksSO>(c.Kicks.Take(4).ToList()));
-            Set(floor, "vents", c.Kicks[4]);
-            Set(floor, "lowBudgetKickChoices", new List<KickChoices> { KickChoices.FourInch, KickChoices.None });
+            Fill(ceiling, ("ceilingTypes", Of<CeilingDetailsSO>(c.Ceilings)), ("spotLights", c.Lights[0]), ("perimeterLights", c.Lights[1]));
+            Fill(floor, ("kicksOfChoice", Of<KicksSO>(c.Kicks.Take(4))), ("vents", c.Kicks[4]), ("lowBudgetKickChoices", new List<KickChoices> { KickChoices.FourInch, KickChoices.None }));
             var trim = Page<OptionalTrim>(panel);
             Add<Toggle>(trim.gameObject);
             Set(trim, "m_BaseSO", c.Trim[0]);
@@ -113,8 +102,7 @@ namespace Velvavan.Example
                 AddComponent(Node("label", go), typeof(TMP_Text));
                 Set(Add<SelectableUIBase>(go), "colorBlockSO", c.Colors);
                 var template = AddComponent(go, type);
-                foreach (var (f, v) in new (string, object)[] { ("menuTitle", Regex.Replace(name, "(?<=.)([A-Z])", " $1").ToLowerInvariant()), ("id", id), ("scroller", scroller) })
-                    Set(template, f, v);
+                Fill(template, ("menuTitle", Regex.Replace(name, "(?<=.)([A-Z])", " $1").ToLowerInvariant()), ("id", id), ("scroller", scroller));
                 Set(items, field + "Prefab", go);
                 Catalog.Prop(items, list, sos);
                 var view = Node(name, page);
@@ -134,13 +122,10 @@ namespace Velvavan.Example
             var popUpMenu = Node("menuTransform", header);
             Set(popUp, "menuTransform", popUpMenu.transform);
             Widget<RectTransform>(popUp, "endPos").anchoredPosition = new Vector2(0f, -300f);
-            Set(popUp, "tweenDuration", 0.25f);
-            Set(popUp, "startDisabled", true);
+            Fill(popUp, ("tweenDuration", 0.25f), ("startDisabled", true));
             foreach (var f in new[] { "editCabDetailsButton", "startOverButton", "finishedButton", "quitButton" }) Set(header, f, Add<Button>(Node(f, popUpMenu)));
-            Set(header, "startOverMenuUI", Page<StartOverUI>(menu));
-            Set(header, "nameSaveFileUI", Page<NameSaveFileUI>(menu));
-            Set(header, "submitSaveFileUI", Page<SubmitSaveFileUI>(menu));
-            Set(header, "successfulSubmissionUI", Page<SuccessfulSubmissionUI>(menu));
+            Fill(header, ("startOverMenuUI", Page<StartOverUI>(menu)), ("nameSaveFileUI", Page<NameSaveFileUI>(menu)),
+                ("submitSaveFileUI", Page<SubmitSaveFileUI>(menu)), ("successfulSubmissionUI", Page<SuccessfulSubmissionUI>(menu)));
 
             // The footer: undo, redo and clear, labelled from the detail settings.
             Set(footer, "labels", new[] { "undoButton", "redoButton", "clearButton" }
@@ -185,13 +170,15 @@ namespace Velvavan.Example
             Add<FloorObject>(floorPart);
             var supports = Node("CeilingSupports", cab);
             foreach (var o in new[] { Option.SupportFront, Option.SupportBack }) Add<CeilingSupportsObject>(Part(o.ToString(), supports)).option = o;
-            foreach (var (f, v) in new (string, object)[] { ("cabSize", size), ("quoteObject", quote), ("defaultPanelLayout", layouts[0]), ("defaultCeiling", ceilings[0]),
-                ("defaultHandrail", handrails[0]), ("defaultKick", kicks[0]), ("defaultButtonLayout", c.ButtonLayouts[0]), ("defaultPanelMat", c.PanelMats[0]),
-                ("defaultCeilingMat", c.CeilingMats[0]), ("defaultFlooringMat", c.Floorings[0]), ("defaultRailMat", c.RailMats[0]),
-                ("globalMaterialBaseSO", c.PanelMats[0]), ("globalCeilingMatSO", c.CeilingMats[0]) })
-                Set(cab, f, v);
+            Fill(cab, ("cabSize", size), ("quoteObject", quote), ("defaultPanelLayout", layouts[0]), ("defaultCeiling", ceilings[0]), ("defaultHandrail", handrails[0]),
+                ("defaultKick", kicks[0]), ("defaultButtonLayout", c.ButtonLayouts[0]), ("defaultPanelMat", c.PanelMats[0]), ("defaultCeilingMat", c.CeilingMats[0]),
+                ("defaultFlooringMat", c.Floorings[0]), ("defaultRailMat", c.RailMats[0]), ("globalMaterialBaseSO", c.PanelMats[0]), ("globalCeilingMatSO", c.CeilingMats[0]));
             return cab;
         }
+
+        static void Fill(object target, params (string field, object value)[] fields) { foreach (var (f, v) in fields) Set(target, f, v); }
+
+        static List<T> Of<T>(IEnumerable<BaseClassUI_SO> items) => items.Cast<T>().ToList();
 
         // A part of a cabinet: an object with a placeholder mesh.
         static GameObject Part(string name, GameObject parent)
@@ -210,28 +197,29 @@ namespace Velvavan.Example
             return toggle;
         }
 
-        /// What `show` adds while a cabinet is shown: its visible parts (material, MaterialID, a panel's quote text and outline),
-        /// the quote data and optional items, the camera, the header's pop-up and the dimmer.
+        /// What `show` adds while the design shows: the shown cabinet's visible parts (material, MaterialID, a panel's quote text
+        /// and outline), the quote data and optional items, the camera; the header's pop-up and the dimmer.
         internal static void ShowDesign(StringBuilder text)
         {
-            var cab = Object.FindObjectOfType<CabinetManager>();
-            if (cab == null) return;
+            if (!(Object.FindObjectOfType<DesignMenuManagerUI>() is DesignMenuManagerUI menu && menu.IsVisible())) return;
             string Line(FormattableString s) => s.ToString(CultureInfo.InvariantCulture);
-            text.AppendLine("cabinet  " + Player.PathOf(cab.transform));
-            foreach (var r in cab.GetComponentsInChildren<MeshRenderer>())
+            if (Object.FindObjectOfType<CabinetManager>() is CabinetManager cab)
             {
-                if (r.name == "Outline_Child") continue;
-                var line = $"  part   {Player.PathOf(r.transform)} = {(r.sharedMaterial != null ? r.sharedMaterial.name : "-")}";
-                if (r.TryGetComponent(out MaterialID id)) line += $" [{id.GetID()}]";
-                if (r.TryGetComponent(out SelectEachPanel panel) && Get<Outline>(panel, "m_Outline") is Outline o)
-                    line += Line($" \"{r.GetComponentInChildren<TMP_Text>(true)?.text}\" outline {(o.enabled ? "on" : "off")} {o.OutlineWidth:0.##}");
-                text.AppendLine(line);
+                text.AppendLine("cabinet  " + Player.PathOf(cab.transform));
+                foreach (var r in cab.GetComponentsInChildren<MeshRenderer>())
+                {
+                    if (r.name == "Outline_Child") continue;
+                    var line = $"  part   {Player.PathOf(r.transform)} = {(r.sharedMaterial != null ? r.sharedMaterial.name : "-")}";
+                    if (r.TryGetComponent(out MaterialID id)) line += $" [{id.GetID()}]";
+                    if (r.TryGetComponent(out SelectEachPanel panel) && Get<Outline>(panel, "m_Outline") is Outline o)
+                        line += Line($" \"{r.GetComponentInChildren<TMP_Text>(true)?.text}\" outline {(o.enabled ? "on" : "off")} {o.OutlineWidth:0.##}");
+                    text.AppendLine(line);
+                }
+                var rig = Object.FindObjectOfType<CameraReference>();
+                var camera = rig.GetComponentInChildren<Camera>();
+                text.AppendLine("quote    " + Fields(GlobalWebData.quoteData)).AppendLine("optional " + Fields(GlobalWebData.optionalItems))
+                    .AppendLine(Line($"camera   z {camera.transform.localPosition.z:0.00}, field of view {camera.fieldOfView:0.0}, orbit {rig.transform.localEulerAngles}"));
             }
-            text.AppendLine("quote    " + Fields(GlobalWebData.quoteData));
-            text.AppendLine("optional " + Fields(GlobalWebData.optionalItems));
-            var rig = Object.FindObjectOfType<CameraReference>();
-            var camera = rig.GetComponentInChildren<Camera>();
-            text.AppendLine(Line($"camera   z {camera.transform.localPosition.z:0.00}, field of view {camera.fieldOfView:0.0}, orbit {rig.transform.localEulerAngles}"));
             foreach (var popUp in Object.FindObjectsOfType<PopUpSubMenuUI>())
             {
                 var at = Get<RectTransform>(popUp, "menuTransform").anchoredPosition;

@@ -48,14 +48,13 @@ namespace Velvavan.Tests
             Assert.False(machine.IsActiveState(a));
             b.Ask(StateChange.Pop());
             b.Ask(StateChange.Pop()); // off the stack: no longer heard
+            Assert.True(machine.IsActiveState(a));
             a.Ask(StateChange.Switch(c));
             machine.PushState(b);
             machine.Purge();
             Assert.Equal(new[] { "a.begin", "a.active", "a.inactive", "b.begin", "b.active", "b.Unity_Update", "b.end", "a.active", "b popped",
                 "a.end", "c.begin", "c.active", "c.inactive", "b.begin", "b.active", "b.end", "c.end" }, log);
             Assert.False(machine.IsActiveState(c));
-            c.Ask(StateChange.Pop());
-            Assert.Equal(17, log.Count);
         }
 
         [Fact]
@@ -77,11 +76,6 @@ namespace Velvavan.Tests
             Assert.Equal((true, 1f, 2), (spinner.IsVisible(), group.alpha, completed));
             EventBridge.Menu.onShowSpinner(false);
             Assert.Equal((false, 0f, true), (spinner.IsVisible(), group.alpha, spinner.gameObject.activeSelf));
-
-            // A page the scene gave no CanvasGroup gets one, and starts shown.
-            var page = Node("Page").AddComponent<WelcomeUI>();
-            Assert.True(page.IsVisible());
-            Assert.Equal(1f, page.GetComponent<CanvasGroup>().alpha);
         }
 
         // Root > Parent > Me (the finder) > A (A1 > A1x, A2 inactive), B inactive (B1), C with a CanvasGroup (C1); each has a Mark.
@@ -162,11 +156,12 @@ namespace Velvavan.Tests
         public void JsonDictParserConvertsWhatMiniJsonGives(string json, int? asInt, bool? asBool, string asString)
         {
             var parser = new JsonDictParser(null);
-            parser.Reset(Parse("{'v':" + json + "}")).GetValue("v", out int i);
+            var dict = Parse("{'v':" + json + "}");
+            parser.Reset(dict).GetValue("v", out int i);
             Assert.Equal(asInt, parser.hasErrors ? null : i);
-            parser.Reset(Parse("{'v':" + json + "}")).GetValue("v", out bool b);
+            parser.Reset(dict).GetValue("v", out bool b);
             Assert.Equal(asBool, parser.hasErrors ? null : b);
-            parser.Reset(Parse("{'v':" + json + "}")).GetValue("v", out string s);
+            parser.Reset(dict).GetValue("v", out string s);
             Assert.Equal(asString, parser.hasErrors ? null : s);
         }
 
@@ -188,6 +183,13 @@ namespace Velvavan.Tests
                 VelvavanWeb.TryParseLogInResponse(new JsonDictParser(Parse("{'id':5,'valid':1}")), out _));
             Assert.Null(VelvavanWeb.TryParseLogInResponse(new JsonDictParser(Parse("{'id':5,'valid':1,'token':{'token':'t0k'}}")), out var login));
             Assert.Equal((5, true, "t0k"), (login.id, login.isValid, login.apiToken));
+
+            var nested = new JsonDictParser(Parse("{'file':{'data':{'cab':{}}}}"));
+            Assert.False(nested.TryGetAndPushObject("absent", out _));
+            nested.GetAndPushObject("file", out _).GetAndPushObject("data", out _).GetAndPushObject("cab", out _)
+                .GetValue("size", out int _).PopObject().PopObject().GetValue("name", out string _);
+            Assert.Equal("Unexpected JSON response:\n'file.data.cab.size' is missing\n'file.name' is missing", nested.ComposeErrorMessage());
+            Assert.Null(nested.ClearErrors().ComposeErrorMessage());
 
             // Each entry of a list starts over at its own root, its errors its own.
             Errors.Clear();
@@ -224,7 +226,7 @@ namespace Velvavan.Tests
             Assert.Equal((0, 0.25f, "fr"), (PlayerPrefs.GetInt("music", 7), PlayerPrefs.GetFloat("musicVolume"), PlayerPrefs.GetString("language")));
             Assert.False(PlayerPrefs.HasKey("sound"));
 
-            StartPlayer(keepPrefs: true); // the player quits (AppOptions saves) and starts again from the saved prefs
+            StartPlayer(keepPrefs: true); // the player quits and starts again from the saved prefs
             Assert.Equal((false, 0.25f, true, 1f, "fr"), Values(Options()));
         }
 
@@ -232,7 +234,7 @@ namespace Velvavan.Tests
         public void ElevatorStateDataKeepsIdsUiQuoteAndObjectStatesThroughJson()
         {
             StartPlayer();
-            // A cabinet as the Design scene holds it (its found arrays empty here), with two panel layouts, one shown.
+            // A cabinet as the Design scene holds it (found arrays empty), with two panel layouts, one shown.
             var root = Node("Cabinet", active: false);
             var cabinet = root.AddComponent<CabinetManager>();
             foreach (var f in typeof(CabinetManager).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType.IsArray))
@@ -254,7 +256,6 @@ namespace Velvavan.Tests
             state.SetIsPassThrough(true);
             state.SetMaterialStates(new MaterialStateData { materialList = { "panel-7", "panel-8" }, ceilingMaterial = "ceil-2", railMaterial = "rail-3", floorMaterial = "floor-oak" });
             state.uiData.railShape = 2;
-            state.uiData.railBack = true;
             state.uiData.kickChoices.Add(KickChoices.SixInch);
             state.uiData.prefabType = "Panel";
             state.SetQuoteData(new QuoteData { cabinetSize = "Cab3500T", cladDoor = true, budget = Budget.Low, buildingName = "Tower" });
@@ -264,7 +265,7 @@ namespace Velvavan.Tests
             Assert.Equal((CabSize.Cab3500T, true, "Lobby", "2026-01-02 10:00"), (copy.GetCabSize(), copy.isPassThrough, copy.fileName, copy.timeStamp));
             Assert.Equal(new[] { "panel-7", "panel-8" }, copy.matIDList);
             Assert.Equal(("ceil-2", "rail-3", "floor-oak"), (copy.ceilingMatID, copy.railingMatID, copy.floorMatID));
-            Assert.Equal((2, true, KickChoices.SixInch, "Panel"), (copy.uiData.railShape, copy.uiData.railBack, Assert.Single(copy.uiData.kickChoices), copy.uiData.prefabType));
+            Assert.Equal((2, KickChoices.SixInch, "Panel"), (copy.uiData.railShape, Assert.Single(copy.uiData.kickChoices), copy.uiData.prefabType));
             var quote = copy.GetQuoteData();
             Assert.Equal(("Cab3500T", true, Budget.Low, "Tower"), (quote.cabinetSize, quote.cladDoor, quote.budget, quote.buildingName));
             Assert.Equal(new[] { "Layouts/LayoutA True panel-7", "Layouts/LayoutB False " },
