@@ -124,8 +124,10 @@ namespace Velvavan.Example
             Widget<RectTransform>(popUp, "endPos").anchoredPosition = new Vector2(0f, -300f);
             Fill(popUp, ("tweenDuration", 0.25f), ("startDisabled", true));
             foreach (var f in new[] { "editCabDetailsButton", "startOverButton", "finishedButton", "quitButton" }) Set(header, f, Add<Button>(Node(f, popUpMenu)));
+            var submit = Page<SubmitSaveFileUI>(menu);
+            Widget<Toggle>(submit, "m_RememberForFutureDesigns").isOn = true; // on, as HeaderMenuUI starts: details remembered
             Fill(header, ("startOverMenuUI", Page<StartOverUI>(menu)), ("nameSaveFileUI", Page<NameSaveFileUI>(menu)),
-                ("submitSaveFileUI", Page<SubmitSaveFileUI>(menu)), ("successfulSubmissionUI", Page<SuccessfulSubmissionUI>(menu)));
+                ("submitSaveFileUI", submit), ("successfulSubmissionUI", Page<SuccessfulSubmissionUI>(menu)));
 
             // The footer: undo, redo and clear, labelled from the detail settings.
             Set(footer, "labels", new[] { "undoButton", "redoButton", "clearButton" }

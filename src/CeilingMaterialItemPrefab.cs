@@ -40,7 +40,7 @@ namespace Quamelio
 
         void OnSetFooterUI_CeilingMatData(ref int ceilingMat)
         {
-            if (GetToggle().isOn && gameObject.activeSelf)
+            if (GetToggle().isOn)
             {
                 ceilingMat = this.transform.GetSiblingIndex();
             }

@@ -40,7 +40,7 @@ namespace Quamelio
 
         void OnSetFooterUI_FlooringData(ref int flooring)
         {
-            if (GetToggle().isOn && gameObject.activeSelf)
+            if (GetToggle().isOn)
             {
                 flooring = this.transform.GetSiblingIndex();
             }

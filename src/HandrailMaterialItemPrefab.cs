@@ -40,7 +40,7 @@ namespace Quamelio
 
         void OnSetFooterUI_HandrailMatData(ref int handrailMat)
         {
-            if (GetToggle().isOn && gameObject.activeSelf)
+            if (GetToggle().isOn)
             {
                 handrailMat = this.transform.GetSiblingIndex();
             }

@@ -42,7 +42,7 @@ namespace Quamelio
 
         void OnSetFooterUI_PanelMatData(ref int panelMat)
         {
-            if (GetToggle().isOn && gameObject.activeSelf)
+            if (GetToggle().isOn)
             {
                 panelMat = this.transform.GetSiblingIndex();
             }

@@ -81,6 +81,8 @@ namespace Quamelio
             newCab.SetCurrentUIData(data.uiData);
             newCab.SetLoadedObjectStates(objectMaterials);
             newCab.SetLoadedMaterialData(data);
+            UIEventBridge.OnGetUIData?.Invoke(data.uiData);
+            GlobalWebData.quoteData = data.GetQuoteData();
         }
 
 

@@ -73,7 +73,7 @@ namespace Quamelio
             AsyncOperation ao = SceneManager.LoadSceneAsync(design, LoadSceneMode.Additive);
             ao.completed += (_) =>
             {
-                QuamelioGlobalStateMachine.CreatePersistentInstance().CheckNow();
+                if (UnityEngine.Object.FindObjectOfType<QuamelioGlobalStateMachine>() == null) QuamelioGlobalStateMachine.CreatePersistentInstance().CheckNow();
                 SceneManager.SetActiveScene(SceneManager.GetSceneByName(design));
             };
 

@@ -21,8 +21,6 @@ namespace Velvavan.Tests
         static string Design(params string[] setup)
         {
             StartPlayer();
-            GlobalWebData.quoteData = default;
-            GlobalWebData.optionalItems = default;
             LogInAdmin();
             Go("click MenuManagerUI/HomeHubUI/Pages/HomeUI/startCustomizingButton_Desktop");
             WaitFor(() => Find<InitialCabSetupUI>().IsVisible(), what: "the cab setup");

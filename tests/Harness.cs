@@ -28,11 +28,15 @@ namespace Velvavan.Tests
 
         public static PortalStore Store => Player.Portal.Store;
 
-        /// Starts the player from a clean slate (no saved preferences) and runs it to the login page.
+        /// Starts the player from a clean slate (no saved preferences, no design state) and runs it to the login page.
         public static void StartPlayer(bool keepPrefs = false)
         {
             if (!keepPrefs) { PlayerPrefs.DeleteAll(); PlayerPrefs.Save(); }
             Errors.Clear();
+            // Statics outlive a restart here (not a new program): the design's quote, optional items and undo history.
+            (Quamelio.GlobalWebData.quoteData, Quamelio.GlobalWebData.optionalItems) = (default, default);
+            Quamelio.UndoRedo.elevatorStates.Clear();
+            Quamelio.UndoRedo.undoIndex = -1;
             Player.Start();
         }
 
