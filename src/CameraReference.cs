@@ -20,11 +20,6 @@ namespace Quamelio
 
         private void OnFetchCamera(ref CameraReference cameraController, ref Camera mainCamera)
         {
-            if (m_MainCamera == null)
-            {
-                m_MainCamera = GetComponentInChildren<Camera>();
-            }
-
             cameraController = this;
             mainCamera = m_MainCamera;
         }

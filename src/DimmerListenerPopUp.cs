@@ -7,13 +7,7 @@ namespace Quamelio
     {
         [QuamelioHeader]
         [SerializeField] private float fadeDuration = 0.25f;
-
-        private CanvasGroup m_CanvasGroup;
-
-        private void Awake()
-        {
-            FindCanvasGroup();
-        }
+        [SerializeField, ReadOnlyInInspector, AutoFindComponent(AutoFindMode.Self)] private CanvasGroup m_CanvasGroup;
 
         private void OnEnable()
         {
@@ -27,27 +21,12 @@ namespace Quamelio
 
         public void TweenFade(bool show)
         {
-            FindCanvasGroup();
             m_CanvasGroup.DOFade(show ? 1f : 0f, fadeDuration);
         }
 
         private void OnSetBackgroundEffect(float power, float duration, TweenCallback onTweenDone)
         {
-            FindCanvasGroup();
             m_CanvasGroup.DOFade(power, duration).OnComplete(() => onTweenDone?.Invoke());
-        }
-
-        private void FindCanvasGroup()
-        {
-            if (m_CanvasGroup != null)
-            {
-                return;
-            }
-
-            if (!TryGetComponent(out m_CanvasGroup))
-            {
-                m_CanvasGroup = gameObject.AddComponent<CanvasGroup>();
-            }
         }
     }
 }

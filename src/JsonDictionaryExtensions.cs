@@ -6,12 +6,7 @@ namespace Quamelio {
 
 		// The value under key as a JSON object (or list) of type T; false when missing or of another type.
 		public static bool TryGetJsonObject<T>(this IDictionary<string, object> dict, string key, out T value) {
-			if (dict != null && dict.TryGetValue(key, out object raw) && raw is T typed) {
-				value = typed;
-				return true;
-			}
-			value = default;
-			return false;
+			return dict.TryGetJsonValue(key, out value);
 		}
 
 		// The value under key as a JSON scalar of type T; false when missing or of another type.

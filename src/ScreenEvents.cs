@@ -5,12 +5,11 @@ namespace Quamelio
     [AddComponentMenu("")] // Prevent unwanted addition to manually added GameObjects.
     public class ScreenEvents : QuamelioMonoBehaviour
     {
-        public static ScreenEvents CreatePersistentInstance()
+        public static void CreatePersistentInstance()
         {
             GameObject persistentScreenEvents = new GameObject(nameof(ScreenEvents));
-            ScreenEvents screenEvents = persistentScreenEvents.AddComponent<ScreenEvents>();
+            persistentScreenEvents.AddComponent<ScreenEvents>();
             DontDestroyOnLoad(persistentScreenEvents);
-            return screenEvents;
         }
     }
 }

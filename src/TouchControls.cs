@@ -17,14 +17,20 @@ namespace Quamelio
 
         public void Enable()
         {
-            Touch.Enable();
-            NonTouch.Enable();
+            m_Touch_PrimaryFingerContact.Enable();
+            m_Touch_PrimaryFingerPosition.Enable();
+            m_Touch_SecondaryTouchContact.Enable();
+            m_Touch_SecondaryFingerPosition.Enable();
+            m_NonTouch_Zoom.Enable();
         }
 
         public void Disable()
         {
-            Touch.Disable();
-            NonTouch.Disable();
+            m_Touch_PrimaryFingerContact.Disable();
+            m_Touch_PrimaryFingerPosition.Disable();
+            m_Touch_SecondaryTouchContact.Disable();
+            m_Touch_SecondaryFingerPosition.Disable();
+            m_NonTouch_Zoom.Disable();
         }
 
         public struct TouchActions
@@ -36,22 +42,6 @@ namespace Quamelio
             public InputAction PrimaryFingerPosition => m_Wrapper.m_Touch_PrimaryFingerPosition;
             public InputAction SecondaryTouchContact => m_Wrapper.m_Touch_SecondaryTouchContact;
             public InputAction SecondaryFingerPosition => m_Wrapper.m_Touch_SecondaryFingerPosition;
-
-            public void Enable()
-            {
-                PrimaryFingerContact.Enable();
-                PrimaryFingerPosition.Enable();
-                SecondaryTouchContact.Enable();
-                SecondaryFingerPosition.Enable();
-            }
-
-            public void Disable()
-            {
-                PrimaryFingerContact.Disable();
-                PrimaryFingerPosition.Disable();
-                SecondaryTouchContact.Disable();
-                SecondaryFingerPosition.Disable();
-            }
         }
 
         public struct NonTouchActions
@@ -60,16 +50,6 @@ namespace Quamelio
             public NonTouchActions(TouchControls wrapper) { m_Wrapper = wrapper; }
 
             public InputAction Zoom => m_Wrapper.m_NonTouch_Zoom;
-
-            public void Enable()
-            {
-                Zoom.Enable();
-            }
-
-            public void Disable()
-            {
-                Zoom.Disable();
-            }
         }
     }
 }

@@ -201,35 +201,6 @@ namespace Velvavan.Tests
             Assert.False(parser.hasErrors);
         }
 
-        // AppOptions as its asset holds it: the entries' keys set, then loaded (OnEnable reads the prefs).
-        static AppOptions Options()
-        {
-            var asset = ScriptableObject.CreateInstance<AppOptions>();
-            foreach (var (entry, key) in new (object, string)[] { (asset.musicEnabled, "music"), (asset.musicVolume, "musicVolume"),
-                (asset.soundEnabled, "sound"), (asset.soundVolume, "soundVolume"), (asset.language, "language") })
-                Set(entry, "m_PlayerPrefsKey", key);
-            return UnityEngine.Object.Instantiate(asset);
-        }
-
-        static (bool, float, bool, float, string) Values(AppOptions o) =>
-            (o.musicEnabled.value, o.musicVolume.value, o.soundEnabled.value, o.soundVolume.value, o.language.value);
-
-        [Fact]
-        public void AppOptionsStartFromTheirDefaultsAndKeepWhatWasSetAcrossARestart()
-        {
-            StartPlayer();
-            var options = Options();
-            Assert.Equal((true, 1f, true, 1f, ""), Values(options));
-            options.musicEnabled.value = false;
-            options.musicVolume.value = 0.25f;
-            options.language.value = "fr";
-            Assert.Equal((0, 0.25f, "fr"), (PlayerPrefs.GetInt("music", 7), PlayerPrefs.GetFloat("musicVolume"), PlayerPrefs.GetString("language")));
-            Assert.False(PlayerPrefs.HasKey("sound"));
-
-            StartPlayer(keepPrefs: true); // the player quits and starts again from the saved prefs
-            Assert.Equal((false, 0.25f, true, 1f, "fr"), Values(Options()));
-        }
-
         [Fact]
         public void ElevatorStateDataKeepsIdsUiQuoteAndObjectStatesThroughJson()
         {

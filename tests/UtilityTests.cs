@@ -93,7 +93,7 @@ namespace Velvavan.Tests
             options.musicEnabled.value = false;
             options.language.value = "fr";
             Assert.Equal(new[] { 0.25f }, heard);
-            Assert.Equal(0.25f, PlayerPrefs.GetFloat("options.m_MusicVolume"));
+            Assert.Equal((0.25f, 0), (PlayerPrefs.GetFloat("options.m_MusicVolume"), PlayerPrefs.GetInt("options.m_MusicEnabled", 7)));
             Object.Destroy(options); // OnDisable saves
             Host.RunFrame();
 
