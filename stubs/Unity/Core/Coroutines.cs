@@ -27,45 +27,6 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float m_Until = -1;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (m_Until < 0) m_Until = Time.realtimeSinceStartup + waitTime;
-                bool wait = Time.realtimeSinceStartup < m_Until;
-                if (!wait) m_Until = -1;
-                return wait;
-            }
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => !m_Predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => m_Predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         Action<AsyncOperation> m_Completed;
@@ -73,7 +34,6 @@ namespace UnityEngine
 
         internal AsyncOperation() { }
         public bool isDone => m_IsDone;
-        public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
 
         // As Unity: a handler added after completion is called at once.
@@ -87,7 +47,6 @@ namespace UnityEngine
         {
             if (m_IsDone) return;
             m_IsDone = true;
-            progress = 1f;
             var handlers = m_Completed;
             m_Completed = null;
             if (handlers == null) return;

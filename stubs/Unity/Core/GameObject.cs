@@ -68,14 +68,12 @@ namespace UnityEngine
                 foreach (var c in go.m_Components) if (c is T t) return t;
             return default;
         }
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             foreach (var go in Descendants(this, includeInactive))
                 foreach (var c in go.m_Components) if (type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
@@ -88,29 +86,12 @@ namespace UnityEngine
             foreach (var go in Descendants(this, includeInactive))
                 foreach (var c in go.m_Components) if (c is T t) results.Add(t);
         }
-        public Component[] GetComponentsInChildren(Type type) => GetComponentsInChildren(type, false);
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
             var list = new List<Component>();
             foreach (var go in Descendants(this, includeInactive))
                 foreach (var c in go.m_Components) if (type.IsInstanceOfType(c)) list.Add(c);
             return list.ToArray();
-        }
-        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
-        public T GetComponentInParent<T>(bool includeInactive)
-        {
-            for (var tr = m_Transform; tr != null; tr = tr.m_Parent)
-                if (includeInactive || tr.m_GameObject.activeInHierarchy)
-                    foreach (var c in tr.m_GameObject.m_Components) if (c is T t) return t;
-            return default;
-        }
-        public Component GetComponentInParent(Type type) => GetComponentInParent(type, false);
-        public Component GetComponentInParent(Type type, bool includeInactive)
-        {
-            for (var tr = m_Transform; tr != null; tr = tr.m_Parent)
-                if (includeInactive || tr.m_GameObject.activeInHierarchy)
-                    foreach (var c in tr.m_GameObject.m_Components) if (type.IsInstanceOfType(c)) return c;
-            return null;
         }
 
         // Depth-first, parents before children; inactive objects (and their children) skipped unless includeInactive.

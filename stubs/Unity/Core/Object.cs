@@ -52,7 +52,6 @@ namespace UnityEngine
             foreach (var o in Lifecycle.FindAll(typeof(T), includeInactive)) list.Add((T)o);
             return list.ToArray();
         }
-        public static Object FindObjectOfType(Type type) => FindObjectOfType(type, false);
         public static Object FindObjectOfType(Type type, bool includeInactive)
         {
             foreach (var o in Lifecycle.FindAll(type, includeInactive)) return o;

@@ -19,7 +19,7 @@ namespace UnityEngine
         static readonly Queue<Action> s_Queue = new Queue<Action>();
         internal static readonly System.Diagnostics.Stopwatch s_Clock = System.Diagnostics.Stopwatch.StartNew();
         static double s_LastFrame;
-        internal static float s_Delta, s_UnscaledDelta, s_Time, s_UnscaledTime, s_TimeScale = 1f;
+        internal static float s_Delta, s_Time;
         internal static bool s_InFrame;
 
         internal static int frameCount { get; private set; }
@@ -33,8 +33,7 @@ namespace UnityEngine
             frameCount = 0;
             s_Clock.Restart();
             s_LastFrame = 0;
-            s_Delta = s_UnscaledDelta = s_Time = s_UnscaledTime = 0;
-            s_TimeScale = 1f;
+            s_Delta = s_Time = 0;
         }
 
         internal static void RunFrame()
@@ -44,11 +43,9 @@ namespace UnityEngine
             try
             {
                 double now = s_Clock.Elapsed.TotalSeconds;
-                s_UnscaledDelta = (float)Math.Min(now - s_LastFrame, 0.1);
+                s_Delta = (float)Math.Min(now - s_LastFrame, 0.1);
                 s_LastFrame = now;
-                s_Delta = s_UnscaledDelta * s_TimeScale;
                 s_Time += s_Delta;
-                s_UnscaledTime += s_UnscaledDelta;
                 frameCount++;
 
                 int n;
@@ -90,12 +87,8 @@ namespace UnityEngine
     public class Time
     {
         public static float deltaTime => PlayerLoop.s_Delta;
-        public static float unscaledDeltaTime => PlayerLoop.s_UnscaledDelta;
         public static float time => PlayerLoop.s_Time;
-        public static float unscaledTime => PlayerLoop.s_UnscaledTime;
         public static float realtimeSinceStartup => (float)PlayerLoop.s_Clock.Elapsed.TotalSeconds;
-        public static int frameCount => PlayerLoop.frameCount;
-        public static float timeScale { get => PlayerLoop.s_TimeScale; set => PlayerLoop.s_TimeScale = Math.Max(0f, value); }
     }
 
     public static class Host

@@ -35,10 +35,7 @@ namespace UnityEngine.SceneManagement
             rootGameObjects.Clear();
             if (data != null) rootGameObjects.AddRange(data.roots);
         }
-        public GameObject[] GetRootGameObjects() => data?.roots.ToArray() ?? new GameObject[0];
 
-        public static bool operator ==(Scene a, Scene b) => a.m_Handle == b.m_Handle;
-        public static bool operator !=(Scene a, Scene b) => a.m_Handle != b.m_Handle;
         public override bool Equals(object other) => other is Scene s && s.m_Handle == m_Handle;
         public override int GetHashCode() => m_Handle;
     }
@@ -67,7 +64,6 @@ namespace UnityEngine.SceneManagement
             foreach (var s in s_Scenes) if (s.name == name) return new Scene(s.handle);
             return default;
         }
-        public static Scene GetActiveScene() => new Scene(s_Active?.handle ?? 0);
         public static bool SetActiveScene(Scene scene)
         {
             var d = Lookup(scene.handle);
@@ -90,7 +86,7 @@ namespace UnityEngine.SceneManagement
             var op = new AsyncOperation();
             void Activate()
             {
-                if (!op.allowSceneActivation) { op.progress = 0.9f; PlayerLoop.RunOnMainThread(Activate); return; }
+                if (!op.allowSceneActivation) { PlayerLoop.RunOnMainThread(Activate); return; }
                 LoadNow(data, mode);
                 op.Complete();
             }

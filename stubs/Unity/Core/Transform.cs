@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -35,7 +34,6 @@ namespace UnityEngine
 
         public Transform parent { get => m_Parent; set => SetParent(value, true); }
         internal Transform root { get { var t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
-        public int childCount => m_Children.Count;
         public Transform GetChild(int index) => m_Children[index];
         public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
 
@@ -81,8 +79,6 @@ namespace UnityEngine
             list.Remove(self);
             list.Insert(Math.Max(0, Math.Min(index, list.Count)), self);
         }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         internal void CopyPose(Transform from)
         {
@@ -93,9 +89,6 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         [SerializeField] Vector2 m_SizeDelta;
-        [SerializeField] Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
-        [SerializeField] Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
-        [SerializeField] Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
 
         RectTransform() { }
 
@@ -106,19 +99,7 @@ namespace UnityEngine
             set => localPosition = new Vector3(value.x, value.y, localPosition.z);
         }
         public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
-        public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
-        public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
-        public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
-        // Size = sizeDelta plus the parent's size times the anchor spread (as Unity), placed around the pivot.
-        public Rect rect
-        {
-            get
-            {
-                var pr = m_Parent as RectTransform;
-                float w = m_SizeDelta.x + (pr == null ? 0 : pr.rect.width * (m_AnchorMax.x - m_AnchorMin.x));
-                float h = m_SizeDelta.y + (pr == null ? 0 : pr.rect.height * (m_AnchorMax.y - m_AnchorMin.y));
-                return new Rect(-m_Pivot.x * w, -m_Pivot.y * h, w, h);
-            }
-        }
+        // Anchors and pivot at the centre (as Unity's default): size = sizeDelta, placed around the pivot.
+        public Rect rect => new Rect(-0.5f * m_SizeDelta.x, -0.5f * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y);
     }
 }

@@ -6,47 +6,32 @@ namespace UnityEngine.InputSystem
 {
     public enum InputActionPhase { Disabled = 0, Waiting = 1, Started = 2, Performed = 3, Canceled = 4 }
 
-    public enum InputActionType { Value = 0, Button = 1, PassThrough = 2 }
+    public enum InputActionType { Value = 0, Button = 1 }
 
     [Serializable]
-    public sealed class InputAction : ICloneable, IDisposable
+    public sealed class InputAction
     {
         public struct CallbackContext
         {
             private readonly InputAction m_Action;
             private readonly InputActionPhase m_Phase;
             private readonly object m_Value;
-            private readonly double m_Time;
 
-            internal CallbackContext(InputAction action, InputActionPhase phase, object value, double time)
-            { m_Action = action; m_Phase = phase; m_Value = value; m_Time = time; }
+            internal CallbackContext(InputAction action, InputActionPhase phase, object value)
+            { m_Action = action; m_Phase = phase; m_Value = value; }
 
-            public InputAction action => m_Action;
-            public InputActionPhase phase => m_Phase;
-            public bool started => m_Phase == InputActionPhase.Started;
-            public bool performed => m_Phase == InputActionPhase.Performed;
-            public bool canceled => m_Phase == InputActionPhase.Canceled;
-            public double time => m_Time;
             public TValue ReadValue<TValue>() where TValue : struct => Convert<TValue>(m_Value);
-            public object ReadValueAsObject() => m_Value;
-            public bool ReadValueAsButton() => IsActuated(m_Value);
             public override string ToString() => $"{{ action={m_Action?.name} phase={m_Phase} value={m_Value} }}";
         }
 
         [SerializeField] private string m_Name = "";
         [SerializeField] private InputActionType m_Type;
-        [SerializeField] private string m_Binding = "";
-        [SerializeField] private string m_Interactions = "";
-        [SerializeField] private string m_Processors = "";
-        [SerializeField] private string m_ExpectedControlType = "";
 
         private bool m_Enabled;
         private InputActionPhase m_Phase = InputActionPhase.Disabled;
         private object m_Value;
         private bool m_Pressed;
         private int m_PressFrame = int.MinValue;
-        private int m_ReleaseFrame = int.MinValue;
-        private int m_PerformFrame = int.MinValue;
 
         public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
@@ -55,18 +40,10 @@ namespace UnityEngine.InputSystem
         public InputAction() { }
         public InputAction(string name = null, InputActionType type = default, string binding = null, string interactions = null, string processors = null, string expectedControlType = null)
         {
-            m_Name = name ?? ""; m_Type = type; m_Binding = binding ?? ""; m_Interactions = interactions ?? "";
-            m_Processors = processors ?? ""; m_ExpectedControlType = expectedControlType ?? "";
+            m_Name = name ?? ""; m_Type = type;
         }
 
         public string name => m_Name;
-        public InputActionType type => m_Type;
-        public string expectedControlType { get => m_ExpectedControlType; set => m_ExpectedControlType = value ?? ""; }
-        public string interactions => m_Interactions;
-        public string processors => m_Processors;
-        public bool enabled => m_Enabled;
-        public InputActionPhase phase => m_Phase;
-        public bool triggered => WasPerformedThisFrame();
 
         public void Enable()
         {
@@ -80,21 +57,17 @@ namespace UnityEngine.InputSystem
             if (!m_Enabled) return;
             bool wasActive = m_Phase == InputActionPhase.Started || m_Phase == InputActionPhase.Performed;
             m_Enabled = false;
-            if (wasActive) canceled?.Invoke(new CallbackContext(this, InputActionPhase.Canceled, m_Value, Time.realtimeSinceStartup));
+            if (wasActive) canceled?.Invoke(new CallbackContext(this, InputActionPhase.Canceled, m_Value));
             m_Phase = InputActionPhase.Disabled;
             m_Pressed = false;
             m_Value = null;
         }
 
         public TValue ReadValue<TValue>() where TValue : struct => Convert<TValue>(m_Value);
-        public object ReadValueAsObject() => m_Value;
         public bool IsPressed() => m_Enabled && m_Pressed;
-        public bool IsInProgress() => m_Phase == InputActionPhase.Started || m_Phase == InputActionPhase.Performed;
         // The host drives input between frames, as the Input System updates before a frame: a press "this frame" is one made
         // since the previous frame ran, seen by the frame that follows it.
         public bool WasPressedThisFrame() => m_Enabled && PlayerLoop.frameCount == m_PressFrame + 1;
-        public bool WasReleasedThisFrame() => m_Enabled && PlayerLoop.frameCount == m_ReleaseFrame + 1;
-        public bool WasPerformedThisFrame() => m_Enabled && PlayerLoop.frameCount == m_PerformFrame + 1;
 
         // Host side (contract): sets the value ReadValue returns and raises the event of the phase; ignored while disabled.
         internal void StandInDrive(object value, InputActionPhase phase)
@@ -102,18 +75,16 @@ namespace UnityEngine.InputSystem
             m_Value = value;
             if (!m_Enabled) return;
             int frame = PlayerLoop.frameCount;
-            double now = Time.realtimeSinceStartup;
             bool pressed = phase == InputActionPhase.Started || phase == InputActionPhase.Performed;
             if (pressed && m_Type != InputActionType.Value) pressed = value == null || IsActuated(value);
             if (pressed && !m_Pressed) m_PressFrame = frame;
-            if (!pressed && m_Pressed) m_ReleaseFrame = frame;
             m_Pressed = pressed;
             m_Phase = phase == InputActionPhase.Canceled ? InputActionPhase.Waiting : phase;
-            var ctx = new CallbackContext(this, phase, value, now);
+            var ctx = new CallbackContext(this, phase, value);
             switch (phase)
             {
                 case InputActionPhase.Started: started?.Invoke(ctx); break;
-                case InputActionPhase.Performed: m_PerformFrame = frame; performed?.Invoke(ctx); break;
+                case InputActionPhase.Performed: performed?.Invoke(ctx); break;
                 case InputActionPhase.Canceled: canceled?.Invoke(ctx); break;
             }
         }
@@ -137,22 +108,9 @@ namespace UnityEngine.InputSystem
                 case null: return default;
                 case TValue t: return t;
             }
-            object result = null;
-            if (typeof(TValue) == typeof(float))
-                result = value switch { double d => (float)d, int i => (float)i, bool b => b ? 1f : 0f, Vector2 v => v.magnitude, _ => null };
-            else if (typeof(TValue) == typeof(Vector2))
-                result = value switch { Vector3 v3 => (Vector2)v3, Vector2Int vi => (Vector2)vi, _ => null };
-            else if (typeof(TValue) == typeof(Vector3))
-                result = value switch { Vector2 v2 => (Vector3)v2, _ => null };
-            else if (typeof(TValue) == typeof(bool))
-                result = IsActuated(value);
-            if (result is TValue r) return r;
             throw new InvalidOperationException($"Cannot read value of type '{typeof(TValue).Name}' from an action whose value is a '{value.GetType().Name}'");
         }
 
-        public InputAction Clone() => new InputAction(m_Name, m_Type, m_Binding, m_Interactions, m_Processors, m_ExpectedControlType);
-        object ICloneable.Clone() => Clone();
-        public void Dispose() { Disable(); }
-        public override string ToString() => string.IsNullOrEmpty(m_Binding) ? m_Name : $"{m_Name}[{m_Binding}]";
+        public override string ToString() => m_Name;
     }
 }

@@ -39,7 +39,6 @@ namespace UnityEngine
             foreach (var kv in o.textures) textures[kv.Key] = kv.Value;
         }
         internal void Clear() { floats.Clear(); vectors.Clear(); colors.Clear(); textures.Clear(); }
-        internal bool Has(int id) => floats.ContainsKey(id) || vectors.ContainsKey(id) || colors.ContainsKey(id) || textures.ContainsKey(id);
         internal float GetFloat(int id) => floats.TryGetValue(id, out var v) ? v : 0f;
         internal Vector4 GetVector(int id) => vectors.TryGetValue(id, out var v) ? v : colors.TryGetValue(id, out var c) ? (Vector4)c : Vector4.zero;
         internal Color GetColor(int id) => colors.TryGetValue(id, out var c) ? c : vectors.TryGetValue(id, out var v) ? (Color)v : default;
@@ -49,55 +48,19 @@ namespace UnityEngine
     public class Material : Object
     {
         private static readonly int s_Color = Shader.PropertyToID("_Color");
-        private static readonly int s_MainTex = Shader.PropertyToID("_MainTex");
 
         private readonly PropertyTable m_Props = new PropertyTable();
-        private readonly HashSet<string> m_Keywords = new HashSet<string>();
-        private Shader m_Shader;
 
-        public Material(Shader shader) { m_Shader = shader; m_Props.colors[s_Color] = Color.white; }
-        public Material(Material source)
-        {
-            if (source is null) throw new ArgumentNullException(nameof(source));
-            m_Shader = source.m_Shader;
-            m_Props.CopyFrom(source.m_Props);
-            m_Keywords.UnionWith(source.m_Keywords);
-            name = source.name;
-            renderQueue = source.renderQueue;
-        }
+        public Material(Shader shader) { m_Props.colors[s_Color] = Color.white; }
 
-        public Shader shader { get => m_Shader; set => m_Shader = value; }
-        public int renderQueue { get; set; } = -1;
         public Color color { get => GetColor(s_Color); set => SetColor(s_Color, value); }
-        public Texture mainTexture { get => GetTexture(s_MainTex); set => SetTexture(s_MainTex, value); }
-        public string[] shaderKeywords { get { var a = new string[m_Keywords.Count]; m_Keywords.CopyTo(a); return a; } set { m_Keywords.Clear(); if (value != null) m_Keywords.UnionWith(value); } }
 
-        public bool HasProperty(int nameID) => m_Props.Has(nameID);
-        public bool HasProperty(string name) => HasProperty(Shader.PropertyToID(name));
         public float GetFloat(int nameID) => m_Props.GetFloat(nameID);
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public void SetFloat(int nameID, float value) => m_Props.floats[nameID] = value;
-        public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
-        public int GetInt(int nameID) => (int)GetFloat(nameID);
-        public int GetInt(string name) => (int)GetFloat(name);
-        public void SetInt(int nameID, int value) => SetFloat(nameID, value);
-        public void SetInt(string name, int value) => SetFloat(name, value);
         public Vector4 GetVector(int nameID) => m_Props.GetVector(nameID);
-        public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
-        public void SetVector(int nameID, Vector4 value) => m_Props.vectors[nameID] = value;
-        public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
         public Color GetColor(int nameID) => m_Props.GetColor(nameID);
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
         public void SetColor(int nameID, Color value) => m_Props.colors[nameID] = value;
-        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
         public Texture GetTexture(int nameID) => m_Props.GetTexture(nameID);
-        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
-        public void SetTexture(int nameID, Texture value) => m_Props.textures[nameID] = value;
-        public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
-        public void EnableKeyword(string keyword) => m_Keywords.Add(keyword);
-        public void DisableKeyword(string keyword) => m_Keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => m_Keywords.Contains(keyword);
-        public void CopyPropertiesFromMaterial(Material mat) { if (!(mat is null)) m_Props.CopyFrom(mat.m_Props); }
     }
 
     public sealed class MaterialPropertyBlock
@@ -106,25 +69,15 @@ namespace UnityEngine
 
         public MaterialPropertyBlock() { }
 
-        public bool isEmpty => !(props.floats.Count > 0 || props.vectors.Count > 0 || props.colors.Count > 0 || props.textures.Count > 0);
-        public void Clear() => props.Clear();
-        public bool HasProperty(int nameID) => props.Has(nameID);
         public float GetFloat(int nameID) => props.GetFloat(nameID);
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public void SetFloat(int nameID, float value) => props.floats[nameID] = value;
-        public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public Vector4 GetVector(int nameID) => props.GetVector(nameID);
-        public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
         public void SetVector(int nameID, Vector4 value) => props.vectors[nameID] = value;
-        public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
         public Color GetColor(int nameID) => props.GetColor(nameID);
         public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
         public void SetColor(int nameID, Color value) => props.colors[nameID] = value;
-        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
         public Texture GetTexture(int nameID) => props.GetTexture(nameID);
-        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
         public void SetTexture(int nameID, Texture value) => props.textures[nameID] = value;
-        public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
     }
 
     public sealed class Mesh : Object
@@ -139,16 +92,10 @@ namespace UnityEngine
     // Plain: no per-renderer material instancing; `material` and `sharedMaterial` are the same slot.
     public class Renderer : Component
     {
-        [SerializeField] private bool m_Enabled = true;
         [SerializeField] private Material[] m_Materials = Array.Empty<Material>();
         [SerializeField] private bool m_HasBounds;
         [SerializeField] private Bounds m_Bounds;
-        [SerializeField] private int m_SortingOrder;
         private readonly Dictionary<int, PropertyTable> m_Blocks = new Dictionary<int, PropertyTable>();
-
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public bool isVisible => m_Enabled && gameObject.activeInHierarchy;
-        public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
 
         public Material sharedMaterial
         {
@@ -157,7 +104,6 @@ namespace UnityEngine
         }
         public Material material { get => sharedMaterial; set => sharedMaterial = value; }
         public Material[] sharedMaterials { get => (Material[])m_Materials.Clone(); set => m_Materials = value == null ? Array.Empty<Material>() : (Material[])value.Clone(); }
-        public Material[] materials { get => sharedMaterials; set => sharedMaterials = value; }
 
         // Set bounds win; otherwise the MeshFilter's mesh bounds placed at the transform's position.
         public Bounds bounds
@@ -172,14 +118,11 @@ namespace UnityEngine
             set { m_Bounds = value; m_HasBounds = true; }
         }
 
-        public bool HasPropertyBlock() => m_Blocks.Count > 0;
-        public void SetPropertyBlock(MaterialPropertyBlock properties) => SetPropertyBlock(properties, -1);
         public void SetPropertyBlock(MaterialPropertyBlock properties, int materialIndex)
         {
             if (properties == null) { m_Blocks.Remove(materialIndex); return; }
             var t = new PropertyTable(); t.CopyFrom(properties.props); m_Blocks[materialIndex] = t;
         }
-        public void GetPropertyBlock(MaterialPropertyBlock properties) => GetPropertyBlock(properties, -1);
         public void GetPropertyBlock(MaterialPropertyBlock properties, int materialIndex)
         {
             if (m_Blocks.TryGetValue(materialIndex, out var t)) properties.props.CopyFrom(t); else properties.props.Clear();
@@ -200,19 +143,7 @@ namespace UnityEngine
     {
         private static int s_NextRenderId;
 
-        [SerializeField] private int m_Resolution = 128;
-        [SerializeField] private float m_Intensity = 1f;
-        [SerializeField] private Vector3 m_Size = new Vector3(10f, 10f, 10f);
-        [SerializeField] private Vector3 m_Center;
-
-        public int resolution { get => m_Resolution; set => m_Resolution = value; }
-        public float intensity { get => m_Intensity; set => m_Intensity = value; }
-        public Vector3 size { get => m_Size; set => m_Size = value; }
-        public Vector3 center { get => m_Center; set => m_Center = value; }
-        public Bounds bounds => new Bounds(transform.position + m_Center, m_Size);
-
         public int RenderProbe() => RenderProbe(null);
         public int RenderProbe(RenderTexture targetTexture) => System.Threading.Interlocked.Increment(ref s_NextRenderId);
-        public bool IsFinishedRendering(int renderId) => true;
     }
 }

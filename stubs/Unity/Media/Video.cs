@@ -7,14 +7,6 @@ using System.IO;
 namespace UnityEngine.Video
 {
     public enum VideoSource { VideoClip = 0, Url = 1 }
-    public enum VideoRenderMode { CameraFarPlane = 0, CameraNearPlane = 1, RenderTexture = 2, MaterialOverride = 3, APIOnly = 4 }
-
-    public class VideoClip : Object
-    {
-        [SerializeField] private string m_OriginalPath = "";
-        public string originalPath => m_OriginalPath;
-        public double length => 0.0;
-    }
 
     public sealed class VideoPlayer : Behaviour
     {
@@ -25,12 +17,6 @@ namespace UnityEngine.Video
 
         [SerializeField] private VideoSource m_Source = VideoSource.VideoClip;
         [SerializeField] private string m_Url = "";
-        [SerializeField] private VideoClip m_Clip;
-        [SerializeField] private bool m_PlayOnAwake = true;
-        [SerializeField] private bool m_IsLooping;
-        [SerializeField] private VideoRenderMode m_RenderMode = VideoRenderMode.CameraFarPlane;
-        [SerializeField] private RenderTexture m_TargetTexture;
-        [SerializeField] private Camera m_TargetCamera;
 
         private enum Pending { None, Prepare, End }
         private Pending m_Pending;
@@ -42,20 +28,9 @@ namespace UnityEngine.Video
         public event ErrorEventHandler errorReceived;
         public event EventHandler prepareCompleted;
         public event EventHandler loopPointReached;
-        public event EventHandler started;
 
-        public VideoSource source { get => m_Source; set => m_Source = value; }
         public string url { get => m_Url; set { m_Url = value ?? ""; m_Source = VideoSource.Url; m_IsPrepared = false; } }
-        public VideoClip clip { get => m_Clip; set { m_Clip = value; m_Source = VideoSource.VideoClip; m_IsPrepared = false; } }
-        public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
-        public bool isLooping { get => m_IsLooping; set => m_IsLooping = value; }
-        public VideoRenderMode renderMode { get => m_RenderMode; set => m_RenderMode = value; }
-        public RenderTexture targetTexture { get => m_TargetTexture; set => m_TargetTexture = value; }
-        public Camera targetCamera { get => m_TargetCamera; set => m_TargetCamera = value; }
         public bool isPrepared => m_IsPrepared;
-        public bool isPlaying => m_IsPlaying;
-        public double time { get; set; }
-        public double length => 0.0;
 
         public void Prepare()
         {
@@ -67,12 +42,8 @@ namespace UnityEngine.Video
         {
             if (!m_IsPrepared) { m_PlayWhenPrepared = true; Prepare(); return; }
             m_IsPlaying = true;
-            time = 0.0;
-            started?.Invoke(this);
             Schedule(Pending.End);
         }
-
-        public void Pause() { m_IsPlaying = false; if (m_Pending == Pending.End) m_Pending = Pending.None; }
 
         public void Stop()
         {
@@ -80,7 +51,6 @@ namespace UnityEngine.Video
             m_IsPrepared = false;
             m_PlayWhenPrepared = false;
             m_Pending = Pending.None;
-            time = 0.0;
         }
 
         private void Schedule(Pending what) { m_Pending = what; m_DueFrame = PlayerLoop.frameCount + k_DelayFrames; }
@@ -93,7 +63,7 @@ namespace UnityEngine.Video
             if (what == Pending.Prepare) FinishPrepare();
             else if (what == Pending.End && m_IsPlaying)
             {
-                if (!m_IsLooping) m_IsPlaying = false; else Schedule(Pending.End);
+                m_IsPlaying = false;
                 loopPointReached?.Invoke(this);
             }
         }
@@ -104,7 +74,7 @@ namespace UnityEngine.Video
             if (path == null || !File.Exists(path))
             {
                 m_PlayWhenPrepared = false;
-                string shown = m_Source == VideoSource.Url ? m_Url : m_Clip != null ? m_Clip.originalPath : "";
+                string shown = m_Source == VideoSource.Url ? m_Url : "";
                 errorReceived?.Invoke(this, "VideoPlayer cannot play url : " + shown);
                 return;
             }
@@ -115,7 +85,7 @@ namespace UnityEngine.Video
 
         private string LocalPath()
         {
-            string u = m_Source == VideoSource.Url ? m_Url : m_Clip != null ? m_Clip.originalPath : null;
+            string u = m_Source == VideoSource.Url ? m_Url : null;
             if (string.IsNullOrEmpty(u)) return null;
             if (u.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
             {

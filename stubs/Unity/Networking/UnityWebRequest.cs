@@ -10,17 +10,12 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
+    public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
     public class UnityWebRequest : IDisposable
     {
@@ -53,7 +48,6 @@ namespace UnityEngine.Networking
         public string error { get; private set; }
         public Result result { get; private set; } = Result.InProgress;
         public long responseCode { get; private set; }
-        public bool isDone => m_Done;
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET", new DownloadHandlerBuffer(), null);
 
@@ -88,8 +82,8 @@ namespace UnityEngine.Networking
         {
             ThrowIfSent();
             m_Sent = true;
-            var op = new UnityWebRequestAsyncOperation { webRequest = this };
-            string target = url == null ? null : HostMap.Map(url);
+            var op = new UnityWebRequestAsyncOperation();
+            string target = HostMap.Map(url);
             string verb = m_Method ?? "GET";
             var headers = new List<KeyValuePair<string, string>>(m_RequestHeaders);
             byte[] body = uploadHandler?.data;

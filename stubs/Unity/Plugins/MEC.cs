@@ -16,13 +16,9 @@ namespace MEC
         private readonly int m_Id; // 0 = the default, invalid handle
         internal CoroutineHandle(int id) { m_Id = id; }
         internal int Id => m_Id;
-        public bool IsValid => m_Id != 0;
-        public bool IsRunning => Timing.IsRunning(this);
         public bool Equals(CoroutineHandle other) => m_Id == other.m_Id;
         public override bool Equals(object other) => other is CoroutineHandle h && h.m_Id == m_Id;
         public override int GetHashCode() => m_Id;
-        public static bool operator ==(CoroutineHandle a, CoroutineHandle b) => a.m_Id == b.m_Id;
-        public static bool operator !=(CoroutineHandle a, CoroutineHandle b) => a.m_Id != b.m_Id;
         public override string ToString() => "CoroutineHandle(" + m_Id + ")";
     }
 
@@ -46,7 +42,7 @@ namespace MEC
         private static int s_NextId;
         private static Func<bool> s_PendingWait;
         private static CoroutineHandle s_Current;
-        private static float s_LocalTime, s_DeltaTime;
+        private static float s_LocalTime;
         private static Timing s_Instance;
         private static readonly Segment[] s_Order = { Segment.FixedUpdate, Segment.Update, Segment.RealtimeUpdate, Segment.EditorUpdate,
             Segment.SlowUpdate, Segment.EditorSlowUpdate, Segment.LateUpdate, Segment.EndOfFrame, Segment.ManualTimeframe };
@@ -69,7 +65,6 @@ namespace MEC
 
         public CoroutineHandle currentCoroutine => s_Current;
         public static float LocalTime => s_LocalTime;
-        public static float DeltaTime => s_DeltaTime;
 
         public static CoroutineHandle RunCoroutine(IEnumerator<float> coroutine) => RunCoroutine(coroutine, Segment.Update);
 
@@ -173,8 +168,7 @@ namespace MEC
 
         internal static void StandInUpdate()
         {
-            s_DeltaTime = Time.deltaTime;
-            s_LocalTime += s_DeltaTime;
+            s_LocalTime += Time.deltaTime;
             var snapshot = s_Routines.ToArray(); // ones started during this pass wait for the next frame
             foreach (var segment in s_Order)
             {
@@ -201,7 +195,6 @@ namespace MEC
             s_PendingWait = null;
             s_Current = default;
             s_LocalTime = 0f;
-            s_DeltaTime = 0f;
             s_Instance = null;
         }
     }

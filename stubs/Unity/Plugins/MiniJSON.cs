@@ -2,7 +2,6 @@
 // through System.Text.Json. Deserialize gives Dictionary<string,object>, List<object>, string, long (integers), double (numbers with
 // a fraction or exponent), bool or null; invalid text gives null. Serialize writes IDictionary, IList, string, bool, numbers and
 // null as JSON, and any other object as its ToString() string.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;

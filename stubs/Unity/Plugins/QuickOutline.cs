@@ -6,7 +6,7 @@ namespace QuickOutline
 {
     public class Outline : MonoBehaviour
     {
-        public enum Mode { OutlineAll, OutlineVisible, OutlineHidden, OutlineAndSilhouette, SilhouetteOnly }
+        public enum Mode { OutlineAll, OutlineVisible }
 
         [SerializeField] private Mode outlineMode;
         [SerializeField] private Color outlineColor = Color.white;

@@ -1,6 +1,5 @@
 // Stand-in for Unity's UI graphics, layout and canvases (UnityEngine.UI Graphic, Image, Mask, ScrollRect, layout groups; UnityEngine.Canvas,
 // CanvasGroup). Not the real Unity: plain data, nothing is drawn, laid out or scrolled.
-using System;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -8,10 +7,8 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] private Color m_Color = new Color(1f, 1f, 1f, 1f);
-        [SerializeField] private bool m_RaycastTarget = true;
 
         public virtual Color color { get => m_Color; set => m_Color = value; }
-        public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
     }
 
     public abstract class MaskableGraphic : Graphic { }
@@ -19,10 +16,8 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         [SerializeField] private Sprite m_Sprite;
-        [SerializeField] private float m_FillAmount = 1f;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public float fillAmount { get => m_FillAmount; set => m_FillAmount = Math.Clamp(value, 0f, 1f); }
     }
 
     public class Mask : UIBehaviour { }
@@ -31,8 +26,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] private RectTransform m_Content;
         [SerializeField] private RectTransform m_Viewport;
-        [SerializeField] private float m_HorizontalNormalizedPosition;
-        [SerializeField] private float m_VerticalNormalizedPosition = 1f;
         [SerializeField] private bool m_Horizontal = true;
         [SerializeField] private bool m_Vertical = true;
 
@@ -40,13 +33,6 @@ namespace UnityEngine.UI
         public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
         public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
         public bool vertical { get => m_Vertical; set => m_Vertical = value; }
-        public float horizontalNormalizedPosition { get => m_HorizontalNormalizedPosition; set => m_HorizontalNormalizedPosition = value; }
-        public float verticalNormalizedPosition { get => m_VerticalNormalizedPosition; set => m_VerticalNormalizedPosition = value; }
-        public Vector2 normalizedPosition
-        {
-            get => new Vector2(m_HorizontalNormalizedPosition, m_VerticalNormalizedPosition);
-            set { m_HorizontalNormalizedPosition = value.x; m_VerticalNormalizedPosition = value.y; }
-        }
     }
 
     public abstract class LayoutGroup : UIBehaviour
@@ -75,7 +61,6 @@ namespace UnityEngine.UI
         public bool reverseArrangement { get => m_ReverseArrangement; set => m_ReverseArrangement = value; }
     }
 
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 }
 
@@ -83,11 +68,6 @@ namespace UnityEngine
 {
     public sealed class Canvas : Behaviour
     {
-        [SerializeField] private int m_SortingOrder;
-        [SerializeField] private bool m_OverrideSorting;
-
-        public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
-        public bool overrideSorting { get => m_OverrideSorting; set => m_OverrideSorting = value; }
         public static void ForceUpdateCanvases() { }
     }
 

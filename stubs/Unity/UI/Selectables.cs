@@ -9,37 +9,18 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
     [Serializable]
-    public struct ColorBlock : IEquatable<ColorBlock>
+    public struct ColorBlock
     {
-        [SerializeField] private Color m_NormalColor, m_HighlightedColor, m_PressedColor, m_SelectedColor, m_DisabledColor;
-        [SerializeField] private float m_ColorMultiplier, m_FadeDuration;
+        [SerializeField] private Color m_NormalColor, m_PressedColor;
 
         public Color normalColor { get => m_NormalColor; set => m_NormalColor = value; }
-        public Color highlightedColor { get => m_HighlightedColor; set => m_HighlightedColor = value; }
         public Color pressedColor { get => m_PressedColor; set => m_PressedColor = value; }
-        public Color selectedColor { get => m_SelectedColor; set => m_SelectedColor = value; }
-        public Color disabledColor { get => m_DisabledColor; set => m_DisabledColor = value; }
-        public float colorMultiplier { get => m_ColorMultiplier; set => m_ColorMultiplier = value; }
-        public float fadeDuration { get => m_FadeDuration; set => m_FadeDuration = value; }
 
         public static ColorBlock defaultColorBlock => new ColorBlock
         {
             m_NormalColor = new Color(1f, 1f, 1f, 1f),
-            m_HighlightedColor = new Color(245f / 255f, 245f / 255f, 245f / 255f, 1f),
             m_PressedColor = new Color(200f / 255f, 200f / 255f, 200f / 255f, 1f),
-            m_SelectedColor = new Color(245f / 255f, 245f / 255f, 245f / 255f, 1f),
-            m_DisabledColor = new Color(200f / 255f, 200f / 255f, 200f / 255f, 128f / 255f),
-            m_ColorMultiplier = 1f,
-            m_FadeDuration = 0.1f,
         };
-
-        public bool Equals(ColorBlock o) => m_NormalColor.Equals(o.m_NormalColor) && m_HighlightedColor.Equals(o.m_HighlightedColor)
-            && m_PressedColor.Equals(o.m_PressedColor) && m_SelectedColor.Equals(o.m_SelectedColor) && m_DisabledColor.Equals(o.m_DisabledColor)
-            && m_ColorMultiplier == o.m_ColorMultiplier && m_FadeDuration == o.m_FadeDuration;
-        public override bool Equals(object obj) => obj is ColorBlock o && Equals(o);
-        public override int GetHashCode() => HashCode.Combine(m_NormalColor, m_HighlightedColor, m_PressedColor, m_SelectedColor, m_DisabledColor, m_ColorMultiplier, m_FadeDuration);
-        public static bool operator ==(ColorBlock a, ColorBlock b) => a.Equals(b);
-        public static bool operator !=(ColorBlock a, ColorBlock b) => !a.Equals(b);
     }
 
     [Serializable]
@@ -271,50 +252,26 @@ namespace UnityEngine.UI
         public bool AnyTogglesOn() => Live().Exists(t => t.isOn);
         public IEnumerable<Toggle> ActiveToggles() => Live().Where(t => t.isOn).ToList();
         public Toggle GetFirstActiveToggle() => ActiveToggles().FirstOrDefault();
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            try
-            {
-                foreach (var t in Live().ToArray())
-                    if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
-            }
-            finally { m_AllowSwitchOff = old; }
-        }
     }
 
     public class Slider : Selectable
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
-        [SerializeField] private float m_MinValue = 0f;
-        [SerializeField] private float m_MaxValue = 1f;
         [SerializeField] private bool m_WholeNumbers;
         [SerializeField] protected float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public float minValue { get => m_MinValue; set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value, true); } }
-        public float maxValue { get => m_MaxValue; set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value, true); } }
         public bool wholeNumbers { get => m_WholeNumbers; set { if (m_WholeNumbers == value) return; m_WholeNumbers = value; Set(m_Value, true); } }
 
         public virtual float value { get => m_WholeNumbers ? MathF.Round(m_Value) : m_Value; set => Set(value, true); }
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
-
-        public float normalizedValue
-        {
-            get => m_MinValue == m_MaxValue ? 0f : Math.Clamp((value - m_MinValue) / (m_MaxValue - m_MinValue), 0f, 1f);
-            set => this.value = m_MinValue + (m_MaxValue - m_MinValue) * Math.Clamp(value, 0f, 1f);
-        }
 
         protected override void OnEnable() { base.OnEnable(); Set(m_Value, false); }
 
         private float ClampValue(float input)
         {
-            float lo = Math.Min(m_MinValue, m_MaxValue), hi = Math.Max(m_MinValue, m_MaxValue);
-            float v = Math.Clamp(input, lo, hi);
+            float v = Math.Clamp(input, 0f, 1f);
             return m_WholeNumbers ? MathF.Round(v) : v;
         }
 

@@ -7,23 +7,19 @@ namespace UnityEngine
     [Serializable]
     public struct LayerMask
     {
-        private static readonly string[] s_Names = new string[32];
         private static readonly Dictionary<string, int> s_Layers = new Dictionary<string, int>
         {
             ["Default"] = 0, ["TransparentFX"] = 1, ["Ignore Raycast"] = 2, ["Water"] = 4, ["UI"] = 5,
             ["BackMask"] = 8, ["LeftMask"] = 9, ["RightMask"] = 10, ["FloorMask"] = 11, ["CeilingMask"] = 12,
         };
-        static LayerMask() { foreach (var kv in s_Layers) s_Names[kv.Value] = kv.Key; }
 
         [SerializeField] private int m_Mask;
 
         public int value { get => m_Mask; set => m_Mask = value; }
 
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
 
         public static int NameToLayer(string layerName) => layerName != null && s_Layers.TryGetValue(layerName, out int l) ? l : -1;
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? s_Names[layer] ?? "" : "";
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;
