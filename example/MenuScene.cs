@@ -49,7 +49,7 @@ namespace Velvavan.Example
             Page<UserUI>(pages);
             Page<SettingsUI>(pages);
             // The resume buttons sit in a holder: the hub shows or hides the button's parent.
-            Set(hub, "resumeButton_Desktop", Add<Button>(Node("resumeButton_Desktop", Node("Resume_Desktop", hub))));
+            Set(hub, "resumeButton_Desktop", Add<Button>(Node("resumeButton_Desktop", Node("Resume_Desktop", hub, active: false))));
             Set(hub, "resumeButton_Mobile", Add<Button>(Node("resumeButton_Mobile", Node("Resume_Mobile", hub, active: false))));
 
             // The footer: the hub's tab toggles under a ToggleGroup.

@@ -1,5 +1,5 @@
 // The start: does the Unity player's part. Player: registers the scenes, starts the portal and the player, and carries
-// out the typed commands that stand in for clicks and touches (click, type, set, tap, scroll, wait, show, quit).
+// out the typed commands that stand in for clicks and touches (click, type, set, tap, drag, scroll, wait, show, quit).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -18,7 +18,7 @@ namespace Velvavan.Example
 {
     public static class Player
     {
-        public const string Commands = "click PATH | type PATH TEXT | set PATH VALUE | tap PATH | scroll AMOUNT | wait SECONDS | show | quit";
+        public const string Commands = "click PATH | type PATH TEXT | set PATH VALUE | tap PATH | drag DX DY | scroll AMOUNT | wait SECONDS | show | quit";
         const string HostsVariable = "UNITY_STANDIN_HOSTS";
         static string s_HostsBefore;
 
@@ -78,6 +78,7 @@ namespace Velvavan.Example
                     case "type": { var path = Next(ref rest); Type(path, Unquote(rest)); return ""; }
                     case "set": { var path = Next(ref rest); SetValue(path, Unquote(rest)); return ""; }
                     case "tap": Tap(Next(ref rest)); return "";
+                    case "drag": { var dx = Number(Next(ref rest)); Drag(dx, Number(rest)); return ""; }
                     case "scroll": Scroll(Number(rest)); return "";
                     case "wait": Host.RunFrames(Number(rest)); return "";
                     case "show": return Show();
@@ -139,6 +140,20 @@ namespace Velvavan.Example
             Host.DriveInput(controls.Touch.PrimaryFingerContact, 0f, InputActionPhase.Canceled);
             Host.RunFrame();
             Host.SetPointerHits();
+        }
+
+        // A finger drag over the cabinet view: down in the middle of the screen, moved by (dx, dy) pixels, lifted (CabinetControls orbits).
+        static void Drag(float dx, float dy)
+        {
+            var controls = PointerOverCabinet();
+            var centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+            Host.DriveInput(controls.Touch.PrimaryFingerPosition, centre, InputActionPhase.Performed);
+            Host.DriveInput(controls.Touch.PrimaryFingerContact, 1f, InputActionPhase.Started);
+            Host.RunFrames(0.1f);
+            Host.DriveInput(controls.Touch.PrimaryFingerPosition, centre + new Vector2(dx, dy), InputActionPhase.Performed);
+            Host.RunFrames(0.1f);
+            Host.DriveInput(controls.Touch.PrimaryFingerContact, 0f, InputActionPhase.Canceled);
+            Host.RunFrame();
         }
 
         static void Scroll(float amount) => Host.DriveInput(PointerOverCabinet().NonTouch.Zoom, amount, InputActionPhase.Performed);

@@ -51,6 +51,7 @@ namespace Quamelio
             UIEventBridge.OnSetCeilingData += OnSetCeilingData;
             UIEventBridge.OnGetUIData += OnGetUIData;
             EventBridge.Server.onSetBudget += OnSetBudget;
+            EventBridge.UX.onSetStartingCeilingDesktop += OnSetStartingCeilingDesktop;
         }
 
         protected override void OnDisable()
@@ -61,6 +62,7 @@ namespace Quamelio
             UIEventBridge.OnSetCeilingData -= OnSetCeilingData;
             UIEventBridge.OnGetUIData -= OnGetUIData;
             EventBridge.Server.onSetBudget -= OnSetBudget;
+            EventBridge.UX.onSetStartingCeilingDesktop -= OnSetStartingCeilingDesktop;
         }
 
         private void AddEvents()
@@ -78,6 +80,12 @@ namespace Quamelio
         }
 
         #region Widgets
+        // A new customization stores its first undo step through the current ceiling type.
+        private void OnSetStartingCeilingDesktop()
+        {
+            OnCeilingTypeSelected(ceilingTypeDropdown.value);
+        }
+
         private void OnCeilingTypeSelected(int index)
         {
             CeilingDetailsSO ceiling = CeilingTypeAt(index);

@@ -75,10 +75,16 @@ namespace Quamelio
 					nextSelectable = currentSelectable;
 					while (nextSelectable)
 					{
+						Selectable reached = nextSelectable;
 						nextSelectable = nextSelectable.FindSelectableOnDown() ?? nextSelectable.FindSelectableOnRight();
 						if (nextSelectable == currentSelectable)
 						{
 							nextSelectable = null;
+							break;
+						}
+						if (nextSelectable == null)
+						{
+							nextSelectable = reached;
 							break;
 						}
 					}
@@ -92,10 +98,16 @@ namespace Quamelio
 					nextSelectable = currentSelectable;
 					while (nextSelectable)
 					{
+						Selectable reached = nextSelectable;
 						nextSelectable = nextSelectable.FindSelectableOnUp() ?? nextSelectable.FindSelectableOnLeft();
 						if (nextSelectable == currentSelectable)
 						{
 							nextSelectable = null;
+							break;
+						}
+						if (nextSelectable == null)
+						{
+							nextSelectable = reached;
 							break;
 						}
 					}

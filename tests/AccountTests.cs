@@ -47,6 +47,7 @@ namespace Velvavan.Tests
             Assert.Contains("Welcome to Velvavan", shown);
             Assert.Contains("nameText = \"Avery Stone\"", shown);
             Assert.Contains("nameText = \"Jordan Lee\"", shown);
+            Assert.DoesNotContain("resumeButton", shown); // no design exists yet
             Assert.Empty(Errors);
         }
 

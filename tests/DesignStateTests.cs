@@ -64,6 +64,7 @@ namespace Velvavan.Tests
         public void UndoAndRedoRestoreTheCabinetTheTogglesAndTheQuoteAndAChangeDropsTheRedoSteps()
         {
             Design();
+            Assert.Equal((false, false), Steps()); // the starting step
             Go(Oak.Concat(new[] { $"click {Panels}PanelLayoutsButton", Item("PanelLayouts", "Panel_Layout Grid"),
                 $"click {Menu}Tabs/handrailToggle", $"set {Rails}railShapeDropdown 1" }).ToArray());
             Assert.Equal((true, false), Steps());
@@ -78,14 +79,18 @@ namespace Velvavan.Tests
             Assert.Contains("Layouts/layout_classic/Back = Oak Laminate", shown);
             Assert.Contains("Panel_Layout Classic = on", shown);
             Assert.Contains("panelLayout=Classic", shown);
-            Assert.Equal((false, true), Steps()); // a new customization's history starts at its first change
-            Assert.Equal(3, UndoRedo.elevatorStates.Count); // restoring records no step
+            Assert.Equal((true, true), Steps());
+            shown = Go($"click {Footer}undoButton", "show"); // the first change
+            Assert.Contains("Layouts/layout_classic/Back = Satin Stainless", shown);
+            Assert.Equal((false, true), Steps()); // a new customization's history starts at its starting step
+            Assert.Equal(4, UndoRedo.elevatorStates.Count); // restoring records no step
 
+            Assert.Contains("Layouts/layout_classic/Back = Oak Laminate", Go($"click {Footer}redoButton", "show"));
             Assert.Contains("Layouts/layout_grid/Back1 = Oak Laminate", Go($"click {Footer}redoButton", "show"));
             Go($"click {Panels}ButtonLayoutsButton", Item("ButtonLayouts", "Button_Layout Double Column"));
             Assert.Equal((true, false), Steps());
-            Assert.Equal(new[] { "Single Column", "Single Column", "Double Column" }, UndoRedo.elevatorStates.Select(s => s.GetQuoteData().buttonLayout));
-            Assert.Equal("Grid", UndoRedo.elevatorStates[2].GetQuoteData().panelLayout); // the square rail's step is gone
+            Assert.Equal(new[] { "Single Column", "Single Column", "Single Column", "Double Column" }, UndoRedo.elevatorStates.Select(s => s.GetQuoteData().buttonLayout));
+            Assert.Equal("Grid", UndoRedo.elevatorStates[3].GetQuoteData().panelLayout); // the square rail's step is gone
             Assert.Empty(Errors);
         }
 
@@ -177,13 +182,18 @@ namespace Velvavan.Tests
             Go($"click {Menu}StartOverUI/startOverButton");
             WaitFor(() => Find<InitialCabSetupUI>()?.IsVisible() == true, what: "a new customization");
             Assert.Contains("layout_classic/Back = Satin Stainless", Go($"click {Setup}startCustomizingButton", "wait 0.5", "show"));
+            Go(Oak); // the new customization's first change is undone and redone
+            Assert.Contains("layout_classic/Back = Satin Stainless", Go($"click {Footer}undoButton", "show"));
+            Assert.Equal((false, true), Steps());
+            Assert.Contains("layout_classic/Back = Oak Laminate", Go($"click {Footer}redoButton", "show"));
 
-            Open("quit");
+            Assert.Contains("MenuManagerUI/HomeHubUI/Resume_Desktop/resumeButton_Desktop", Open("quit"));
             Assert.True(Find<HomeHubUI>().IsVisible());
             Assert.False(Find<LoginUI>().IsVisible());
-            Go("click MenuManagerUI/HomeHubUI/Resume_Desktop/resumeButton_Desktop");
+            shown = Go("click MenuManagerUI/HomeHubUI/Resume_Desktop/resumeButton_Desktop", "show");
             Assert.True(Find<DesignMenuManagerUI>().IsVisible());
             Assert.False(Find<MenuManagerUI>().IsVisible());
+            Assert.Contains("layout_classic/Back = Oak Laminate", shown);
 
             Assert.Contains(Setup + "buttonLabel = \"Save changes\"", Open("editCabDetails"));
             shown = Go($"set {Setup}capacityDropDown 1", $"click {Setup}Entrance/passThroughToggle", $"click {Setup}startCustomizingButton", "wait 0.5", "show");

@@ -145,16 +145,11 @@ namespace Velvavan.Tests
             Assert.Contains("camera   z -4.00, field of view 60.0, orbit (0.00, 0.00, 0.00)", Go("show"));
             Assert.Contains("camera   z -1.20, field of view 40.0", Go(Enumerable.Repeat("scroll 120", 12).Append("show").ToArray()));
             Assert.Contains("camera   z -7.50, field of view 70.0", Go(Enumerable.Repeat("scroll -120", 20).Append("show").ToArray()));
-            // A drag: the finger down, moved right by a quarter of the screen, lifted (no typed command drags).
-            var controls = Composer.Get<TouchControls>(Find<CabinetControls>(), "controls");
-            Host.DriveInput(controls.Touch.PrimaryFingerPosition, new Vector2(Screen.width / 2f, Screen.height / 2f), InputActionPhase.Performed);
-            Host.DriveInput(controls.Touch.PrimaryFingerContact, 1f, InputActionPhase.Started);
-            Host.RunFrames(0.1f);
-            Host.DriveInput(controls.Touch.PrimaryFingerPosition, new Vector2(Screen.width * 0.75f, Screen.height / 2f), InputActionPhase.Performed);
-            Host.RunFrames(0.1f);
-            Host.DriveInput(controls.Touch.PrimaryFingerContact, 0f, InputActionPhase.Canceled);
+            Go("drag 480 0"); // a quarter of the screen's width
             Assert.Equal(30f, Find<CameraReference>().transform.localEulerAngles.y, 1); // xSpeed 120 × a quarter of the width
             Assert.Contains("orbit (0.00, 30.00, 0.00)", Go("show"));
+            Assert.Contains("layout_classic/Left = Satin Stainless [panel_stainless] \"2 - Satin Stainless\" outline on", Go($"tap {Cab}Layouts/layout_classic/Left", "wait 0.4", "show"));
+            Assert.StartsWith("error: '' is not a number", Player.Execute("drag"));
         }
 
         [Fact]

@@ -248,7 +248,11 @@ namespace Velvavan.Tests
             Assert.Same(buttons[1].gameObject, Selected());
             Press(tab);
             Assert.Same(buttons[2].gameObject, Selected());
+            Press(tab); // the last wraps to the first
+            Assert.Same(buttons[0].gameObject, Selected());
             Host.DriveInput(shift, 1f, InputActionPhase.Performed);
+            Press(tab); // and back from the first to the last
+            Assert.Same(buttons[2].gameObject, Selected());
             Press(tab);
             Assert.Same(buttons[1].gameObject, Selected());
             Host.DriveInput(shift, 0f, InputActionPhase.Canceled);
