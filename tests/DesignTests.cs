@@ -1,6 +1,5 @@
 using Quamelio;
 using UnityEngine;
-using UnityEngine.InputSystem;
 using Velvavan.Example;
 using Xunit;
 using static Velvavan.Tests.Harness;
