@@ -78,7 +78,7 @@ namespace Velvavan.Example
                     case "type": { var path = Next(ref rest); Type(path, Unquote(rest)); return ""; }
                     case "set": { var path = Next(ref rest); SetValue(path, Unquote(rest)); return ""; }
                     case "tap": Tap(Next(ref rest)); return "";
-                    case "drag": { var dx = Number(Next(ref rest)); Drag(dx, Number(rest)); return ""; }
+                    case "drag": { var dx = Number(Next(ref rest)); Touch(new Vector2(dx, Number(rest))); return ""; }
                     case "scroll": Scroll(Number(rest)); return "";
                     case "wait": Host.RunFrames(Number(rest)); return "";
                     case "show": return Show();
@@ -130,30 +130,24 @@ namespace Velvavan.Example
         {
             var go = Find(path) ?? throw new CommandException($"no object at {path}");
             if (!go.TryGetComponent(out Collider collider)) throw new CommandException($"{path} has no Collider");
-            var controls = PointerOverCabinet();
-            var centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
-            Host.SetPointerHits(collider);
-            Host.DriveInput(controls.Touch.PrimaryFingerPosition, centre, InputActionPhase.Performed);
-            Host.DriveInput(controls.Touch.PrimaryFingerContact, 1f, InputActionPhase.Started);
-            Host.RunFrame();
-            Host.RunFrame();
-            Host.DriveInput(controls.Touch.PrimaryFingerContact, 0f, InputActionPhase.Canceled);
-            Host.RunFrame();
-            Host.SetPointerHits();
+            Touch(Vector2.zero, collider);
         }
 
-        // A finger drag over the cabinet view: down in the middle of the screen, moved by (dx, dy) pixels, lifted (CabinetControls orbits).
-        static void Drag(float dx, float dy)
+        // A finger over the cabinet view: down in the middle of the screen (on the collider, if one is given), moved by
+        // `move` pixels, lifted. CabinetControls selects what a still touch hits and orbits the camera on a moving one.
+        static void Touch(Vector2 move, Collider hit = null)
         {
             var controls = PointerOverCabinet();
             var centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+            if (hit != null) Host.SetPointerHits(hit);
             Host.DriveInput(controls.Touch.PrimaryFingerPosition, centre, InputActionPhase.Performed);
             Host.DriveInput(controls.Touch.PrimaryFingerContact, 1f, InputActionPhase.Started);
             Host.RunFrames(0.1f);
-            Host.DriveInput(controls.Touch.PrimaryFingerPosition, centre + new Vector2(dx, dy), InputActionPhase.Performed);
+            Host.DriveInput(controls.Touch.PrimaryFingerPosition, centre + move, InputActionPhase.Performed);
             Host.RunFrames(0.1f);
             Host.DriveInput(controls.Touch.PrimaryFingerContact, 0f, InputActionPhase.Canceled);
             Host.RunFrame();
+            Host.SetPointerHits();
         }
 
         static void Scroll(float amount) => Host.DriveInput(PointerOverCabinet().NonTouch.Zoom, amount, InputActionPhase.Performed);
