@@ -100,6 +100,8 @@ namespace Quamelio
 
             foreach(var clip in clips)
             {
+                // A clip shared by another bridge, or met again after a reload, has its loop point events already.
+                if (Array.Exists(clip.events, e => e.functionName == animEvt.functionName)) continue;
                 clip.AddEvent(animEvt);
             }
 
@@ -107,6 +109,7 @@ namespace Quamelio
 
             foreach(var clip in clips)
             {
+                if (Array.Exists(clip.events, e => e.functionName == animEvt.functionName)) continue;
                 animEvt.time = clip.length;
                 clip.AddEvent(animEvt);
             }
