@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using MEC;
@@ -15,7 +16,7 @@ namespace Quamelio
    // '//' = comment
    // there is no multi-line comment.
    //
-   // '#' must start at the beginning of a string,
+   // '#' must start a line (after any indentation),
    // but key and values come immediately after it on the same line.
    //
    // Keys, meanwhile, must appear below a group declaration, but the value can appear after a line break.
@@ -154,7 +155,7 @@ namespace Quamelio
 		   QuamelioKeyValueResult result = TryGetValue(key, out string tempValue, out keyIndex);
 		   if(result == QuamelioKeyValueResult.OK)
 		   {
-			   if(!float.TryParse(tempValue, out value))
+			   if(!float.TryParse(tempValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
 				   result = QuamelioKeyValueResult.InvalidFormat;
 		   }
 
@@ -253,7 +254,7 @@ namespace Quamelio
 		   int count = lines.Count;
 		   for(int k = 0; k < count; ++k)
 		   {
-			   string str = lines[k];
+			   string line = lines[k], str = line.TrimStart(); // comments, groups and keys may be indented
 			   int lineNumber = k + 1;
 			   if(str.StartsWith(CommentStart)) // if comment, ignore.
 				   continue;
@@ -284,7 +285,8 @@ namespace Quamelio
 				   {
 					   currentKey = str.Substring(KeyStart.Length, sep - KeyStart.Length).Trim();
 					   string val = str.Substring(sep + KeyValueSeparator.Length).Trim();
-					   currentValue.AppendLine(val);
+					   if(val.Length > 0) // else the value starts on the next line
+						   currentValue.AppendLine(val);
 				   }
 				   else if(sep == KeyStart.Length)
 				   {
@@ -314,7 +316,7 @@ namespace Quamelio
 						   --trailingBlankLineCount;
 					   }
 					   
-					   currentValue.AppendLine(str);
+					   currentValue.AppendLine(line);
 				   }
 			   }
 		   }
