@@ -9,14 +9,16 @@ namespace Quamelio
 		/// </summary>
 		/// <param name="rotation"></param>
 		/// <param name="axis">Axis direction vector in local space</param>
-		/// <param name="swing">Swing of the twist</param>
-		/// <param name="twist">Twist around the axis</param>
+		/// <param name="swing">Swing of the twist, in degrees</param>
+		/// <param name="twist">Twist around the axis, in degrees (negative when turning the other way)</param>
 		public static void ToSwingTwist(this Quaternion rotation, Vector3 axis, out float swing, out float twist)
 		{
-			rotation.ToAngleAxis(out swing, out Vector3 resultAxis);
-
-			Vector3 twistRotation = Vector3.Project(resultAxis, axis);
-			twist = twistRotation.magnitude * 180f;
+			Vector3 twistRotation = Vector3.Project(new Vector3(rotation.x, rotation.y, rotation.z), axis);
+			Quaternion twistQuaternion = new Quaternion(twistRotation.x, twistRotation.y, twistRotation.z, rotation.w).normalized;
+			twistQuaternion.ToAngleAxis(out twist, out Vector3 twistAxis);
+			if (Vector3.Dot(twistAxis, axis) < 0f) twist = -twist;
+			// swing = rotation * inverse(twist)
+			(rotation * new Quaternion(-twistQuaternion.x, -twistQuaternion.y, -twistQuaternion.z, twistQuaternion.w)).ToAngleAxis(out swing, out _);
 		}
 
 		/// <summary>
