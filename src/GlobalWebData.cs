@@ -61,7 +61,7 @@ namespace Quamelio
 
             QuamelioLog.Log("Found server at: " + VelvavanWeb.Host);
             
-            Timing.KillCoroutines();
+            Timing.KillCoroutines(Timing.Instance.currentCoroutine);
         }
     }
 }
