@@ -147,7 +147,7 @@ namespace Quamelio
 					Vector2 scrollLocalNext = (Vector2)scroll.transform.InverseTransformPoint(scrollWorldNow) - (Vector2)scroll.transform.InverseTransformPoint(nextWorldNow);
 
 					Vector2 scrollLocalFinal = new Vector2(
-						scrollWorldNow.x,
+						scroll.content.anchoredPosition.x,
 						scrollLocalNext.y + scrollWorldHalfHeight
 					);
 					scroll.content.DOAnchorPos(
