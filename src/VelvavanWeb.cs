@@ -176,6 +176,9 @@ namespace Quamelio
 			if (user.userType == UserType.Guest) {
 				IDictionary<string, object> dict = new Dictionary<string, object>() {
 					{ "status", 200 },
+					{ "user", new Dictionary<string, object>() { { "id", profile.id }, { "email", profile.email }, { "isElevated", false },
+						{ "profile", new Dictionary<string, object>() { { "id", profile.profileId }, { "firstName", profile.firstName }, { "lastName", profile.lastName },
+							{ "address", profile.address }, { "city", profile.city }, { "province", profile.province }, { "postalCode", profile.postalCode } } } } },
 				};
 				handleResponse(null, new JsonResult(dict), null);
 				return new CoroutineHandle();
@@ -558,7 +561,7 @@ namespace Quamelio
 		}
 
 		public static IEnumerator GetCoverPhoto(string url, Action<Texture2D> onSuccess, Action onError) {
-			UnityWebRequest www = UnityWebRequestTexture.GetTexture(Host + url);
+			using UnityWebRequest www = UnityWebRequestTexture.GetTexture(Host + url);
 			yield return www.SendWebRequest();
 			
 			if (www.result != UnityWebRequest.Result.Success) {
