@@ -50,7 +50,7 @@ namespace Quamelio
                         }
 
                         if (!output.ContainsKey(info.Name) && QuamelioEasyButtonRuleValidator.IsValidMethod(
-                                targetType.GetMethod(info.Name),
+                                info as MethodInfo,
                                 attribute))
                         {
                             output.Add(info.Name, buttonAttribute);
@@ -162,7 +162,7 @@ namespace Quamelio
                 }
 
                 // Draw buttonAttribute and perform correct actions when pressed
-                if (GUI.Button(buttonRect, attributeToLabel[buttonAttribute], buttonAttribute.style))
+                if (GUI.Button(buttonRect, attributeToLabel[buttonAttribute], buttonAttribute.style ?? GUI.skin.button))
                 {
                     // Invoke
                     MethodInfo buttonMethod = target.GetType().GetMethod(pair.Key);

@@ -12,7 +12,7 @@ namespace Quamelio
         private const float s_CornerOffsetSize = 24f;
         private const int s_ReferenceFontSize = 72; // because the reference is defined in px of a 1920 x 1080 monitor.
 
-        private static readonly Vector2 s_ReferenceScreenSize = new Vector2(1080f, 1920f);
+        private static readonly Vector2 s_ReferenceScreenSize = new Vector2(1920f, 1080f);
         private static readonly Vector2 s_TextLayeringOffset = -Vector2.one * 4f;
         
         private bool m_WatchGarbage;
@@ -88,15 +88,15 @@ namespace Quamelio
         private string GetUnitsForMemorySize(ref long bytes)
         {
             string units = "B";
-            if (bytes / 1024 > 1)
+            if (bytes / 1024 >= 1)
             {
                 bytes = bytes / 1024;
                 units = "KB";
-                if (bytes / 1024 > 1)
+                if (bytes / 1024 >= 1)
                 {
                     bytes = bytes / 1024;
                     units = "MB";
-                    if (bytes / 1024 > 1)
+                    if (bytes / 1024 >= 1)
                     {
                         bytes = bytes / 1024;
                         units = "GB";
