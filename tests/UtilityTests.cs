@@ -51,6 +51,12 @@ namespace Velvavan.Tests
                 r => Assert.Equal(InvalidFormat, r));
             Assert.Equal(NotFound, values.TryGetValue("name", out string missing, out int none));
             Assert.Equal((null, -1), (missing, none));
+            var indented = QuamelioKeyValueParser.ParseText("#sizes\n\t@width : 2\n  // a note\n  @depth:1.5"); // as the usage lays it out
+            Assert.Equal(new[] { ("width", "2"), ("depth", "1.5") }, indented[0].keyValues.Select(kv => (kv.key, kv.value)));
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE"); // a device with a decimal comma
+            try { Assert.Equal((OK, 1.5f), (indented[0].TryGetValue("depth", out float depth, out _), depth)); }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
 
             // The same text from a file (Windows line ends), and from streamingAssets through UnityWebRequest.
             StartPlayer();
@@ -189,7 +195,10 @@ namespace Velvavan.Tests
             Set(animator.runtimeAnimatorController, "m_AnimationClips", new[] { clip });
             var bridge = animator.gameObject.AddComponent<AnimatorEventBridge>();
             Set(bridge, "m_Animator", animator);
-            Host.RunFrame(); // Start puts the loop point events on the clips
+            var twin = new GameObject("Door2").AddComponent<Animator>(); // a second door on the same controller and clips
+            twin.runtimeAnimatorController = animator.runtimeAnimatorController;
+            Set(twin.gameObject.AddComponent<AnimatorEventBridge>(), "m_Animator", twin);
+            Host.RunFrame(); // Start puts the loop point events on the clips, once
             var raiser = ScriptableObject.CreateInstance<AnimatorStateEventRaiser>();
             var heard = new List<string>();
             bridge.onStateEnter += (a, s, l) => heard.Add("enter " + s.shortNameHash);
@@ -221,6 +230,11 @@ namespace Velvavan.Tests
             var buttons = Enumerable.Range(0, 3).Select(i => new GameObject("Button" + i, typeof(RectTransform)).AddComponent<Button>()).ToArray();
             for (int i = 0; i < 3; i++)
                 buttons[i].navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnLeft = i > 0 ? buttons[i - 1] : null, selectOnRight = i < 2 ? buttons[i + 1] : null };
+            var scroll = new GameObject("List", typeof(RectTransform)).AddComponent<ScrollRect>(); // the buttons sit in a scroll view at x 300
+            scroll.transform.position = new Vector3(300f, 0f, 0f);
+            scroll.content = new GameObject("Content", typeof(RectTransform)).GetComponent<RectTransform>();
+            scroll.content.SetParent(scroll.transform, false);
+            foreach (var b in buttons) b.transform.SetParent(scroll.content, false);
             var submit = new GameObject("Submit", typeof(RectTransform)).AddComponent<Button>();
             int clicks = 0;
             submit.onClick.AddListener(() => clicks++);
@@ -246,6 +260,8 @@ namespace Velvavan.Tests
             buttons[0].Select();
             Press(tab);
             Assert.Same(buttons[1].gameObject, Selected());
+            Host.RunFrames(0.3f); // the content scrolls up or down to it, not sideways
+            Assert.Equal(0f, scroll.content.anchoredPosition.x);
             Press(tab);
             Assert.Same(buttons[2].gameObject, Selected());
             Press(tab); // the last wraps to the first
@@ -350,6 +366,8 @@ namespace Velvavan.Tests
             var handle = new GameObject("Handle").transform;
             handle.SetParent(renderer.transform);
             Assert.Equal("Panel/Handle", GetGameObjectPath(handle));
+            (Quaternion.AngleAxis(40f, Vector3.right) * Quaternion.AngleAxis(-30f, Vector3.up)).ToSwingTwist(Vector3.up, out var swing, out var twist);
+            Assert.Equal((40f, -30f), ((float)Math.Round(swing, 3), (float)Math.Round(twist, 3)));
             Assert.Same(renderer, GetComponentInParents<MeshRenderer>(handle));
             Assert.Null(GetComponentInParents<MeshRenderer>(handle, 1));
             Assert.IsType<MenuManagerUI>(FindInterface<IState>(false));
@@ -385,12 +403,14 @@ namespace Velvavan.Tests
             Assert.Equal(new[] { "unloading Design", "unloaded Design", "loading 3 Additive", "loaded Design Additive" }, events);
             Assert.Contains(logs, l => l.text == "[<b><color=#C3E3D5>QuamelioSceneManager</color></b>] Loaded scene:Design");
 
+            var other = Timing.CallDelayed(60f, () => { }); // other work in progress
             var found = Logs(() =>
             {
                 var probe = Timing.RunCoroutine(GlobalWebData.LatentInit());
                 WaitFor(() => !Timing.IsRunning(probe), what: "the portal probe");
             });
             Assert.Contains(found, l => l.text.EndsWith("Found server at: " + VelvavanWeb.Host));
+            Assert.True(Timing.IsRunning(other));
         }
     }
 }
