@@ -42,7 +42,7 @@ namespace Quamelio {
                 m_ProfileList.Add(prefab);
             }
 
-            SortUsers(0);
+            SortUsers(m_SortedBy);
         }
 
         public void SortUsers(int sortBy) {
