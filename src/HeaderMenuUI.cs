@@ -95,8 +95,8 @@ namespace Quamelio
             submitSaveFileUI.backButton.onClick.AddListener(OnSubmitPageBackButton);
             submitSaveFileUI.submitFileButton.onClick.AddListener(OnSubmitPageSubmitButton);
             submitSaveFileUI.rememberForFutureDesigns.onValueChanged.AddListener(OnRememberForFutureDesigns);
-            submitSaveFileUI.backButton.onClick.AddListener(OnSuccessBackButton);
             successfulSubmissionUI.backButton.onClick.AddListener(OnCloseSuccessFullUI);
+            successfulSubmissionUI.backButton.onClick.AddListener(OnSuccessBackButton);
             EventBridge.Server.onSuccessfulSubmission += OnSuccesfulSubmission;
         }
 
@@ -120,8 +120,8 @@ namespace Quamelio
             submitSaveFileUI.backButton.onClick.RemoveListener(OnSubmitPageBackButton);
             submitSaveFileUI.submitFileButton.onClick.RemoveListener(OnSubmitPageSubmitButton);
             submitSaveFileUI.rememberForFutureDesigns.onValueChanged.RemoveListener(OnRememberForFutureDesigns);
-            submitSaveFileUI.backButton.onClick.RemoveListener(OnSuccessBackButton);
             successfulSubmissionUI.backButton.onClick.RemoveListener(OnCloseSuccessFullUI);
+            successfulSubmissionUI.backButton.onClick.RemoveListener(OnSuccessBackButton);
             EventBridge.Server.onSuccessfulSubmission -= OnSuccesfulSubmission;
         }
 
@@ -264,8 +264,8 @@ namespace Quamelio
 
         private void OnSubmitPageBackButton()
         {
-            nameSaveFileUI.Show();
             submitSaveFileUI.Hide();
+            nameSaveFileUI.Show();
         }
 
         private void OnSuccesfulSubmission()

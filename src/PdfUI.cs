@@ -69,7 +69,7 @@ namespace Quamelio
          submitSaveFileUI.submitFileButton.onClick.AddListener(OnSubmitPageSubmitButton);
          submitSaveFileUI.rememberForFutureDesigns.onValueChanged.AddListener(OnRememberForFutureDesigns);
 
-         submitSaveFileUI.backButton.onClick.AddListener(OnSuccessBackButton);
+         successfulSubmissionUI.backButton.onClick.AddListener(OnSuccessBackButton);
          successfulSubmissionUI.backButton.onClick.AddListener(OnCloseSuccessFullUI);
          #endregion
 
@@ -94,7 +94,7 @@ namespace Quamelio
          submitSaveFileUI.submitFileButton.onClick.RemoveListener(OnSubmitPageSubmitButton);
          submitSaveFileUI.rememberForFutureDesigns.onValueChanged.RemoveListener(OnRememberForFutureDesigns);
 
-         submitSaveFileUI.backButton.onClick.RemoveListener(OnSuccessBackButton);
+         successfulSubmissionUI.backButton.onClick.RemoveListener(OnSuccessBackButton);
          successfulSubmissionUI.backButton.onClick.RemoveListener(OnCloseSuccessFullUI);
          #endregion
       }
