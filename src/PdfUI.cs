@@ -115,12 +115,14 @@ namespace Quamelio
                   Sprite sprite = Sprite.Create(texture, new Rect(0.0f, 0.0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), 100.0f);
                   saveFile.SetupPrefab(save.id, saveData, save.name, save.pdfEndpoint, save.completed, sprite);
                   m_UserSaves.Add(saveFile);
+                  if (m_SortBy != null) SortFiles(m_SortBy.value);
                   EventBridge.Menu.onShowSpinner.Invoke(false);
 
                }, () =>
                {
                   saveFile.SetupPrefab(save.id, saveData, save.name, save.pdfEndpoint, save.completed);
                   m_UserSaves.Add(saveFile);
+                  if (m_SortBy != null) SortFiles(m_SortBy.value);
 
                   EventBridge.Menu.onShowSpinner.Invoke(false);
                }));

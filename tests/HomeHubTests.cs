@@ -136,7 +136,7 @@ namespace Velvavan.Tests
         {
             StartWith(() => Design("Alpha", "02/02/24 09:00:00"), () => Design("Charlie", "01/01/24 09:00:00"), () => Design("Bravo", "03/03/24 09:00:00"));
             OpenMyDesigns();
-            Assert.Equal("Bravo,Charlie,Alpha", Names()); // as the portal lists them: last saved first
+            Assert.Equal("Bravo,Alpha,Charlie", Names()); // as the dropdown starts: newest first
             Run($"set {Pdf}m_SortBy {(sortBy + 1) % 4}", $"set {Pdf}m_SortBy {sortBy}");
             Assert.Equal(order, Names());
         }
