@@ -95,6 +95,7 @@ namespace Quamelio
         private VideoPlayer m_VideoPlayer;
 
         private const string filename = "QuamelioSplash_Portrait.mp4";
+        private bool m_ScenesLoading;
 
         void Start()
         {
@@ -128,6 +129,8 @@ namespace Quamelio
 
         private void LoadScenes()
         {
+            if (m_ScenesLoading) return;
+            m_ScenesLoading = true;
             Main.SceneStart();
         }
 
