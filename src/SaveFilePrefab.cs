@@ -234,6 +234,7 @@ namespace Quamelio
             VelvavanWeb.UpdateQuote(GlobalWebData.user, id, newName, null, null, false, null, null, null, null, null, null, null, null, () =>
             {
                 filenameText.text = newName;
+                m_Data.fileName = newName;
                 filenameText.gameObject.SetActive(true);
                 renameInput.gameObject.SetActive(false);
                 EventBridge.Menu.onShowSpinner?.Invoke(false);
