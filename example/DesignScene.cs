@@ -174,7 +174,7 @@ namespace Velvavan.Example
             foreach (var o in new[] { Option.SupportFront, Option.SupportBack }) Add<CeilingSupportsObject>(Part(o.ToString(), supports)).option = o;
             Fill(cab, ("cabSize", size), ("quoteObject", quote), ("defaultPanelLayout", layouts[0]), ("defaultCeiling", ceilings[0]), ("defaultHandrail", handrails[0]),
                 ("defaultKick", kicks[0]), ("defaultButtonLayout", c.ButtonLayouts[0]), ("defaultPanelMat", c.PanelMats[0]), ("defaultCeilingMat", c.CeilingMats[0]),
-                ("defaultFlooringMat", c.Floorings[0]), ("defaultRailMat", c.RailMats[0]), ("globalMaterialBaseSO", c.PanelMats[0]), ("globalCeilingMatSO", c.CeilingMats[0]));
+                ("defaultFlooringMat", c.Floorings[0]), ("defaultRailMat", c.RailMats[0]), ("globalMaterialBaseSO", c.PanelMats[0]));
             return cab;
         }
 

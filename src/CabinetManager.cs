@@ -105,6 +105,7 @@ namespace Quamelio
                 c.gameObject.AddComponent<MaterialID>().SetID(defaultCeilingMat.id);
                 c.AssignMaterialToCeilingByID(defaultCeilingMat.id);
             }
+            globalCeilingMatSO = defaultCeilingMat;
             foreach (var h in handrailObjects)
             {
                 h.gameObject.SetActive(h == defaultHandrail);
@@ -185,6 +186,9 @@ namespace Quamelio
             var mfID = floorObject.gameObject.GetComponent<MaterialID>();
             floorObject.AssignFlooringMaterialByID(data.floorMatID);
             mfID.SetID(data.floorMatID);
+            materialStateData.ceilingMaterial = data.ceilingMatID;
+            materialStateData.railMaterial = data.railingMatID;
+            materialStateData.floorMaterial = data.floorMatID;
 
             materialStateData.materialList.Clear();
             materialStateData.materialList = new List<string>();

@@ -144,14 +144,14 @@ namespace Quamelio
             panelToggle.group.allowSwitchOff = true;
             flooringToggle.group.allowSwitchOff = true;
 
-            ceilingToggle.SetIsOnWithoutNotify(ceilingToggle = toggle);
-            ceilingToggle.GetComponent<SelectableUIBase>().SetIsOnWithoutNotify(ceilingToggle = toggle);
-            handrailToggle.SetIsOnWithoutNotify(handrailToggle = toggle);
-            handrailToggle.GetComponent<SelectableUIBase>().SetIsOnWithoutNotify(handrailToggle = toggle);
-            panelToggle.SetIsOnWithoutNotify(panelToggle = toggle);
-            panelToggle.GetComponent<SelectableUIBase>().SetIsOnWithoutNotify(panelToggle = toggle);
-            flooringToggle.SetIsOnWithoutNotify(flooringToggle = toggle);
-            flooringToggle.GetComponent<SelectableUIBase>().SetIsOnWithoutNotify(flooringToggle = toggle);
+            ceilingToggle.SetIsOnWithoutNotify(ceilingToggle == toggle);
+            ceilingToggle.GetComponent<SelectableUIBase>().SetIsOnWithoutNotify(ceilingToggle == toggle);
+            handrailToggle.SetIsOnWithoutNotify(handrailToggle == toggle);
+            handrailToggle.GetComponent<SelectableUIBase>().SetIsOnWithoutNotify(handrailToggle == toggle);
+            panelToggle.SetIsOnWithoutNotify(panelToggle == toggle);
+            panelToggle.GetComponent<SelectableUIBase>().SetIsOnWithoutNotify(panelToggle == toggle);
+            flooringToggle.SetIsOnWithoutNotify(flooringToggle == toggle);
+            flooringToggle.GetComponent<SelectableUIBase>().SetIsOnWithoutNotify(flooringToggle == toggle);
 
             ceilingToggle.group.allowSwitchOff = false;
             handrailToggle.group.allowSwitchOff = false;

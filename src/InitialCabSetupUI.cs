@@ -421,6 +421,9 @@ namespace Quamelio
             {
                 this.passThroughToggle.isOn = true;
             }
+            this.OnCapacitySelected( data.capacity );
+            this.OnHeightSelected( data.height );
+            this.OnEntranceSelected( data.entrance );
 
             this.AddEvents();
         }

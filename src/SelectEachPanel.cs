@@ -87,10 +87,10 @@ namespace Quamelio
             EventBridge.UX.onGetOutlineSetup.Invoke(ref m_OutlineProperties);
 
             m_Outline.OutlineMode = Outline.Mode.OutlineVisible;
-            m_ChildMeshRenderer.material = m_OutlineProperties.outlineMaterial;
             m_Outline.OutlineWidth = 0;
             if (m_OutlineProperties != null)
             {
+                m_ChildMeshRenderer.material = m_OutlineProperties.outlineMaterial;
                 m_Outline.OutlineColor = m_OutlineProperties.outlineColors[0].value;
             }
             m_Outline.enabled = false;

@@ -12,7 +12,7 @@ namespace Velvavan.Tests
     public class DesignStateTests
     {
         const string Menu = "DesignMenuManagerUI/", Setup = Menu + "InitialCabSetupUI/", Panels = Menu + "PanelDetailsUI/", Rails = Menu + "HandrailDetailsUI/",
-            Header = Menu + "HeaderMenuUI/", Footer = Menu + "DesignFooterMenuUI/", Name = Menu + "NameSaveFileUI/", Submit = Menu + "SubmitSaveFileUI/",
+            Header = Menu + "HeaderMenuUI/", Footer = Menu + "DesignFooterMenuUI/", Ceiling = Menu + "CeilingDetailsUI/", Name = Menu + "NameSaveFileUI/", Submit = Menu + "SubmitSaveFileUI/",
             Row = "MenuManagerUI/HomeHubUI/Pages/PdfUI/desktopContentObject/SaveFilePrefab(Clone)/";
 
         // Runs commands as a user gives them: the cabinet's UI state is stored a frame after each change.
@@ -255,16 +255,30 @@ namespace Velvavan.Tests
         [Fact]
         public void ASavedDesignReadsBackFromThePortalAsItWasWritten()
         {
-            Design(false, $"click {Setup}Entrance/passThroughToggle");
+            Design(false, $"click {Setup}Entrance/passThroughToggle", $"set {Setup}budgetSlider 0");
             Go(Oak);
+            Go($"click {Menu}Tabs/ceilingToggle", $"click {Ceiling}CeilingMaterialsButton", $"click \"{Ceiling}CeilingMaterials/Content/Ceiling_Material Mirror\"");
             var file = Save("Round Trip");
             Open("quit");
             OpenMyDesigns();
             var read = Composer.Get<ElevatorStateData>(Find<PdfUI>().GetSavesList().Single(), "m_Data");
             Assert.Equal(file.Data, JsonUtility.ToJson(read, true));
             Assert.Equal((CabSize.Cab2500R, true, "Round Trip", 2), (read.GetCabSize(), read.isPassThrough, read.fileName, read.uiData.panelMat));
-            Assert.Equal(("Yes", Budget.All), (read.GetQuoteData().passThrough, read.GetQuoteData().budget));
+            Assert.Equal(("Yes", Budget.Low), (read.GetQuoteData().passThrough, read.GetQuoteData().budget));
             Assert.Contains(read.GetObjectStates(), s => s.path == "Doors/door_rear" && s.isActive);
+
+            // A new program designs another cabinet with a ceiling type the low budget doesn't offer, then opens the design:
+            // a change undone keeps its ceiling, and its details saved unchanged keep its cabinet.
+            StartPlayer();
+            LogInAdmin();
+            Go("click MenuManagerUI/HomeHubUI/Pages/HomeUI/startCustomizingButton_Desktop", $"set {Setup}capacityDropDown 1", $"click {Setup}startCustomizingButton",
+                "wait 0.5", $"click {Menu}Tabs/ceilingToggle", $"set {Ceiling}ceilingTypeDropdown 2");
+            Open("quit");
+            OpenMyDesigns();
+            Assert.Contains("Ceilings/ceiling_flat = Mirror", Go($"click {Row}editButton", "wait 0.5", $"set {Ceiling}lightingDropdown 2", $"click {Footer}undoButton", "show"));
+            Open("editCabDetails");
+            Assert.Contains("cabinetSize=Cab2500R, panelLayout=Classic, passThrough=Yes", Go($"click {Setup}startCustomizingButton", "wait 0.5", "show"));
+            Assert.Empty(Errors);
         }
 
         // The cover goes up as PNG, the seven others as JPG, each of the size its screenshot asset gives.
