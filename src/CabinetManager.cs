@@ -534,10 +534,10 @@ namespace Quamelio
             }
             else
             {
-                passThroughObjectsState.Clear();
+                if (!isPassThrough) passThroughObjectsState.Clear();
                 foreach (var backWall in backWallObjectsForPassThrough)
                 {
-                    passThroughObjectsState.Add(backWall.gameObject.activeSelf);
+                    if (!isPassThrough) passThroughObjectsState.Add(backWall.gameObject.activeSelf);
                     backWall.gameObject.SetActive(!passThrough);
                     doorsObjects[0].gameObject.SetActive(passThrough);
                 }

@@ -180,6 +180,7 @@ namespace Velvavan.Tests
             foreach (var rear in new[] { "wall_back", "pos_back", "pos_bumper_back" }) Assert.DoesNotContain(rear + " =", shown);
             Assert.Contains("Doors/door_rear =", shown);
             Assert.Contains("passThrough=Yes", shown);
+            Entrance("passThroughToggle"); // saved again unchanged
             shown = Entrance("frontToggle");
             Assert.Contains("Walls/wall_back =", shown);
             Assert.Contains("RailPositions/pos_bumper_back =", shown); // it was on
