@@ -35,12 +35,13 @@ namespace Quamelio
         private void OnDestroy()
         {
             UIEventBridge.OnSetFooterUI_ButtonsData -= OnSetFooterUI_ButtonsData;
+            UIEventBridge.OnSetFooterPrefabType -= OnSetFooterPrefabType;
         }
 
         protected override void OnEventTriggered(bool isOn)
         {
             base.OnEventTriggered(isOn);
-            UIEventBridge.OnSetFooterPrefabType += OnSetFooterPrefabType;
+            if (isOn) UIEventBridge.OnSetFooterPrefabType += OnSetFooterPrefabType;
         }
 
         private void OnSetFooterUI_ButtonsData(ref int buttons)

@@ -210,7 +210,7 @@ namespace Quamelio
 
         private IEnumerator ZoomDetection(InputAction.CallbackContext context)
         {
-            float previousDistance = 0f, distance = 0f;
+            float previousDistance = Vector2.Distance(controls.Touch.PrimaryFingerPosition.ReadValue<Vector2>(), controls.Touch.SecondaryFingerPosition.ReadValue<Vector2>()), distance = 0f;
 
             while (true)
             {

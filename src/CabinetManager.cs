@@ -78,6 +78,7 @@ namespace Quamelio
         private List<bool> passThroughObjectsState = new List<bool>();
 
         private CoroutineHandle newStateCoroutine;
+        private CoroutineHandle saveDataCoroutine;
         private UIStateData currentUIState;
         private string currentLayout;
         private QuoteData quoteData;
@@ -612,20 +613,20 @@ namespace Quamelio
 
         private void OnSaveSaveData(string filename, string date, List<Texture2D> textures, bool submit)
         {
-            if (!Timing.IsRunning(newStateCoroutine))
+            if (!Timing.IsRunning(saveDataCoroutine))
             {
-                newStateCoroutine = Timing.RunCoroutine(StoreSaveData(filename, date, textures, submit));
+                saveDataCoroutine = Timing.RunCoroutine(StoreSaveData(filename, date, textures, submit));
             }
             else
             {
-                Timing.KillCoroutines(newStateCoroutine);
-                newStateCoroutine = Timing.RunCoroutine(StoreSaveData(filename, date, textures, submit));
+                Timing.KillCoroutines(saveDataCoroutine);
+                saveDataCoroutine = Timing.RunCoroutine(StoreSaveData(filename, date, textures, submit));
             }
         }
 
         private IEnumerator<float> StoreSaveData(string filename, string date, List<Texture2D> textures, bool submit)
         {
-            newStateCoroutine = Timing.Instance.currentCoroutine;
+            saveDataCoroutine = Timing.Instance.currentCoroutine;
             yield return Timing.WaitForOneFrame;
 
             ElevatorStateData data = new ElevatorStateData();

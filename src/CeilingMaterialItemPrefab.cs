@@ -23,12 +23,13 @@ namespace Quamelio
         {
             base.OnEventTriggered(isOn);
 
-            UIEventBridge.OnSetFooterPrefabType += OnSetFooterPrefabType;
+            if (isOn) UIEventBridge.OnSetFooterPrefabType += OnSetFooterPrefabType;
         }
 
         private void OnDestroy()
         {
             UIEventBridge.OnSetFooterUI_CeilingMatData -= OnSetFooterUI_CeilingMatData;
+            UIEventBridge.OnSetFooterPrefabType -= OnSetFooterPrefabType;
         }
 
         protected override void Instantiation()

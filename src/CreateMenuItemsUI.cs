@@ -304,7 +304,7 @@ namespace Quamelio
             bool filterByAllowed = false;
 
             // Call objects and set filter
-            EventBridge.UX.onGetMenuFilter?.Invoke(ref soList, ref filterByAllowed, placedBackground.GetBaseSO());             //False filter is not allowed, true is allowed
+            EventBridge.UX.onGetMenuFilter?.Invoke(ref soList, ref filterByAllowed, placedBackground?.GetBaseSO());             //False filter is not allowed, true is allowed
             EventBridge.UX.onSetMenuFilter?.Invoke(soList, filterByAllowed);
         }
 

@@ -57,6 +57,7 @@ namespace Quamelio
             base.OnEnable();
 
 
+            allDetailPages.Clear();
             allDetailPages.Add(handrailDetailsPage);
             allDetailPages.Add(ceilingDetailsPage);
             allDetailPages.Add(flooringDetailsPage);

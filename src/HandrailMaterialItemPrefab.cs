@@ -23,12 +23,13 @@ namespace Quamelio
         {
             base.OnEventTriggered(isOn);
 
-            UIEventBridge.OnSetFooterPrefabType += OnSetFooterPrefabType;
+            if (isOn) UIEventBridge.OnSetFooterPrefabType += OnSetFooterPrefabType;
         }
 
         private void OnDestroy()
         {
             UIEventBridge.OnSetFooterUI_HandrailMatData -= OnSetFooterUI_HandrailMatData;
+            UIEventBridge.OnSetFooterPrefabType -= OnSetFooterPrefabType;
         }
 
         protected override void Instantiation()

@@ -28,13 +28,14 @@ namespace Quamelio
         private void OnDestroy()
         {
             UIEventBridge.OnSetFooterUI_LayoutData -= this.OnSetFooterUI_LayoutData;
+            UIEventBridge.OnSetFooterPrefabType -= this.OnSetFooterPrefabType;
         }
 
         protected override void OnEventTriggered( bool isOn )
         {
             base.OnEventTriggered( isOn );
 
-            UIEventBridge.OnSetFooterPrefabType += this.OnSetFooterPrefabType;
+            if ( isOn ) UIEventBridge.OnSetFooterPrefabType += this.OnSetFooterPrefabType;
             if ( this.GetBaseSO().optionType == Option.LPTrim )
             {
                 EventBridge.UX.onShowOptionalTrimToggle?.Invoke(isOn);

@@ -24,7 +24,7 @@ namespace Quamelio
         {
             foreach (var renderer in renderers)
             {
-                renderer?.SetPropertyBlock(properties, materialIndex);
+                if (renderer != null) renderer.SetPropertyBlock(properties, materialIndex);
             }
             return this;
         }

@@ -25,12 +25,13 @@ namespace Quamelio
         {
             base.OnEventTriggered(isOn);
 
-            UIEventBridge.OnSetFooterPrefabType += OnSetFooterPrefabType;
+            if (isOn) UIEventBridge.OnSetFooterPrefabType += OnSetFooterPrefabType;
         }
 
         private void OnDestroy()
         {
             UIEventBridge.OnSetFooterUI_PanelMatData -= OnSetFooterUI_PanelMatData;
+            UIEventBridge.OnSetFooterPrefabType -= OnSetFooterPrefabType;
         }
 
         protected override void Instantiation()

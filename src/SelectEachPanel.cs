@@ -161,7 +161,7 @@ namespace Quamelio
         {
             isSelected = false;
 
-            if (m_OutlineProperties.outlineColors.Length != 0)
+            if (m_OutlineProperties.outlineColors.Length > 1)
             {
                 m_Outline.OutlineColor = m_OutlineProperties.outlineColors[1].value;
             }
@@ -237,7 +237,7 @@ namespace Quamelio
             {
                 m_MeshRenderer.material = tempTexture;
                 TweenSelect(tempWidth);
-                m_Outline.enabled = true;
+                m_Outline.enabled = isSelected;
                 m_QuoteTMP.enabled = false;
             }
         }
