@@ -78,6 +78,7 @@ namespace Quamelio
         private List<bool> passThroughObjectsState = new List<bool>();
 
         private CoroutineHandle newStateCoroutine;
+        private CoroutineHandle saveDataCoroutine;
         private UIStateData currentUIState;
         private string currentLayout;
         private QuoteData quoteData;
@@ -105,6 +106,7 @@ namespace Quamelio
                 c.gameObject.AddComponent<MaterialID>().SetID(defaultCeilingMat.id);
                 c.AssignMaterialToCeilingByID(defaultCeilingMat.id);
             }
+            globalCeilingMatSO = defaultCeilingMat;
             foreach (var h in handrailObjects)
             {
                 h.gameObject.SetActive(h == defaultHandrail);
@@ -185,6 +187,9 @@ namespace Quamelio
             var mfID = floorObject.gameObject.GetComponent<MaterialID>();
             floorObject.AssignFlooringMaterialByID(data.floorMatID);
             mfID.SetID(data.floorMatID);
+            materialStateData.ceilingMaterial = data.ceilingMatID;
+            materialStateData.railMaterial = data.railingMatID;
+            materialStateData.floorMaterial = data.floorMatID;
 
             materialStateData.materialList.Clear();
             materialStateData.materialList = new List<string>();
@@ -530,10 +535,10 @@ namespace Quamelio
             }
             else
             {
-                passThroughObjectsState.Clear();
+                if (!isPassThrough) passThroughObjectsState.Clear();
                 foreach (var backWall in backWallObjectsForPassThrough)
                 {
-                    passThroughObjectsState.Add(backWall.gameObject.activeSelf);
+                    if (!isPassThrough) passThroughObjectsState.Add(backWall.gameObject.activeSelf);
                     backWall.gameObject.SetActive(!passThrough);
                     doorsObjects[0].gameObject.SetActive(passThrough);
                 }
@@ -608,20 +613,20 @@ namespace Quamelio
 
         private void OnSaveSaveData(string filename, string date, List<Texture2D> textures, bool submit)
         {
-            if (!Timing.IsRunning(newStateCoroutine))
+            if (!Timing.IsRunning(saveDataCoroutine))
             {
-                newStateCoroutine = Timing.RunCoroutine(StoreSaveData(filename, date, textures, submit));
+                saveDataCoroutine = Timing.RunCoroutine(StoreSaveData(filename, date, textures, submit));
             }
             else
             {
-                Timing.KillCoroutines(newStateCoroutine);
-                newStateCoroutine = Timing.RunCoroutine(StoreSaveData(filename, date, textures, submit));
+                Timing.KillCoroutines(saveDataCoroutine);
+                saveDataCoroutine = Timing.RunCoroutine(StoreSaveData(filename, date, textures, submit));
             }
         }
 
         private IEnumerator<float> StoreSaveData(string filename, string date, List<Texture2D> textures, bool submit)
         {
-            newStateCoroutine = Timing.Instance.currentCoroutine;
+            saveDataCoroutine = Timing.Instance.currentCoroutine;
             yield return Timing.WaitForOneFrame;
 
             ElevatorStateData data = new ElevatorStateData();
