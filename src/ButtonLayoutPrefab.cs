@@ -41,6 +41,7 @@ namespace Quamelio
         protected override void OnEventTriggered(bool isOn)
         {
             base.OnEventTriggered(isOn);
+            UIEventBridge.OnSetFooterPrefabType -= OnSetFooterPrefabType;
             if (isOn) UIEventBridge.OnSetFooterPrefabType += OnSetFooterPrefabType;
         }
 

@@ -23,6 +23,7 @@ namespace Quamelio
         {
             base.OnEventTriggered(isOn);
 
+            UIEventBridge.OnSetFooterPrefabType -= OnSetFooterPrefabType;
             if (isOn) UIEventBridge.OnSetFooterPrefabType += OnSetFooterPrefabType;
         }
 

@@ -35,6 +35,7 @@ namespace Quamelio
         {
             base.OnEventTriggered( isOn );
 
+            UIEventBridge.OnSetFooterPrefabType -= this.OnSetFooterPrefabType;
             if ( isOn ) UIEventBridge.OnSetFooterPrefabType += this.OnSetFooterPrefabType;
             if ( this.GetBaseSO().optionType == Option.LPTrim )
             {
