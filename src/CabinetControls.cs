@@ -88,9 +88,9 @@ namespace Quamelio
             controls.NonTouch.Zoom.performed -= ZoomStartNonTouch;
         }
 
-        private void OnIsCabMoveable(bool covered)
+        private void OnIsCabMoveable(bool moveable)
         {
-            isOverCab = covered;
+            isOverCab = moveable;
         }
 
         private void TapOrbit(InputAction.CallbackContext context)
@@ -139,16 +139,14 @@ namespace Quamelio
 
             var tapPos = controls.Touch.PrimaryFingerPosition.ReadValue<Vector2>();
             tapPos = mainCamera.ScreenToViewportPoint(tapPos);
-            var tapPosStart = new Vector2(tapPos.x, tapPos.y);
+            var tapPosStart = tapPos;
 
-            var cameraEuler = new Vector2(0f, 0f);
-
-            cameraEuler = new Vector2(Mathf.DeltaAngle(0, cameraOrbitTransform.localEulerAngles.x), Mathf.DeltaAngle(0, cameraOrbitTransform.localEulerAngles.y));
+            var cameraEuler = new Vector2(Mathf.DeltaAngle(0, cameraOrbitTransform.localEulerAngles.x), Mathf.DeltaAngle(0, cameraOrbitTransform.localEulerAngles.y));
 
             var startX = tapPos.x;
             var startY = tapPos.y;
             var YRotation = 0f;
-            var SetRotation = 0f;
+            var XRotation = 0f;
             var deltaYCurrent = 0f;
             var deltaXCurrent = 0f;
 
@@ -170,14 +168,14 @@ namespace Quamelio
                 deltaYCurrent = tapPos.y - startY;
 
                 YRotation = xSpeed * deltaXCurrent;
-                SetRotation = ySpeed * deltaYCurrent;
+                XRotation = ySpeed * deltaYCurrent;
 
                 if (controls.Touch.SecondaryTouchContact.IsPressed())
                 {
                     yield break;
                 }
 
-                cameraOrbitTransform.localRotation = Quaternion.Euler(Mathf.Clamp(cameraEuler.x + -SetRotation, -orbitClampDegree, orbitClampDegree), cameraEuler.y + YRotation, 0f);
+                cameraOrbitTransform.localRotation = Quaternion.Euler(Mathf.Clamp(cameraEuler.x + -XRotation, -orbitClampDegree, orbitClampDegree), cameraEuler.y + YRotation, 0f);
 
                 startX = tapPos.x;
                 startY = tapPos.y;
@@ -261,11 +259,11 @@ namespace Quamelio
 
         private void Zoom(float zoomSpeed)
         {
-            Vector3 zoomDir = new Vector3(0, 0, cameraTransform.localPosition.z);
+            Vector3 zoomTarget = new Vector3(0, 0, cameraTransform.localPosition.z);
 
-            zoomDir.z += 1f * zoomSpeed;
+            zoomTarget.z += 1f * zoomSpeed;
 
-            cameraTransform.localPosition = Vector3.Lerp(cameraTransform.localPosition, zoomDir, Time.deltaTime * cameraSpeed);
+            cameraTransform.localPosition = Vector3.Lerp(cameraTransform.localPosition, zoomTarget, Time.deltaTime * cameraSpeed);
 
             if (cameraTransform.localPosition.z > maxZoomZ)
                 cameraTransform.localPosition = new Vector3(cameraTransform.localPosition.x, cameraTransform.localPosition.y, maxZoomZ);

@@ -204,7 +204,6 @@ namespace Quamelio
                     //Update each panel in the layout with the saved layouts materialID and add it to the list.
                     for (int i = 0; i < renders.Length; i++)
                     {
-                        var mID = renders[i].gameObject.GetComponent<MaterialID>();
                         panels[i].OnAssignMaterialByID(data.matIDList[i]);
                         materialStateData.materialList.Add(data.matIDList[i]);
                     }
@@ -282,7 +281,7 @@ namespace Quamelio
             if (baseSO.optionType == Option.Wall)
             {
                 //Wall
-                bool firstPanelIsOpen = false;
+                bool anyPanelSelected = false;
 
                 foreach (var panel in Transform.FindObjectsOfType<Transform>())
                 {
@@ -291,11 +290,11 @@ namespace Quamelio
                     if (iSelectable != null && iSelectable.GetIsSelected())
                     {
                         iSelectable.OnAssignMaterialByID(baseSO.id);
-                        firstPanelIsOpen = true;
+                        anyPanelSelected = true;
                     }
                 }
 
-                if (!firstPanelIsOpen)
+                if (!anyPanelSelected)
                 {
                     foreach (var l in layoutObjects)
                     {
@@ -549,7 +548,7 @@ namespace Quamelio
             }
 
             isPassThrough = passThrough;
-            GlobalWebData.quoteData.passThrough = (isPassThrough ? "Yes" : "No").ToString();
+            GlobalWebData.quoteData.passThrough = isPassThrough ? "Yes" : "No";
 
         }
 
@@ -644,10 +643,10 @@ namespace Quamelio
             string json = UnityEngine.JsonUtility.ToJson(data, true);
             UnityEngine.Debug.Log(json);
 
-            string json2 = UnityEngine.JsonUtility.ToJson(data.GetQuoteData(), true);
-            UnityEngine.Debug.Log(json2);
+            string quoteJson = UnityEngine.JsonUtility.ToJson(data.GetQuoteData(), true);
+            UnityEngine.Debug.Log(quoteJson);
             
-            VelvavanWeb.CreateQuote(GlobalWebData.user, filename, json, json2, submit, textures[0], textures[1], textures[2], textures[3], textures[4], textures[5], textures[6], textures[7],
+            VelvavanWeb.CreateQuote(GlobalWebData.user, filename, json, quoteJson, submit, textures[0], textures[1], textures[2], textures[3], textures[4], textures[5], textures[6], textures[7],
                 () =>
                 {
                     EventBridge.Menu.onShowHideMenu?.Invoke(typeof(NameSaveFileUI), false);

@@ -97,8 +97,8 @@ namespace Quamelio
             for (int i = 0; i < ceilingTextures.Count; i++)
             {
                 var item = ceilingTextures[i];
-                GameObject panelOption = Instantiate(ceilingMaterialPrefab, contentParent);
-                var materialItemPrefab = panelOption.GetComponent<CeilingMaterialItemPrefab>();
+                GameObject ceilingOption = Instantiate(ceilingMaterialPrefab, contentParent);
+                var materialItemPrefab = ceilingOption.GetComponent<CeilingMaterialItemPrefab>();
 
                 materialItemPrefab.InstantiateScriptableObject(item);
                 materialItemPrefab.AssignToggleGroup(ceilingMaterialToggleGroup);
@@ -106,7 +106,7 @@ namespace Quamelio
                 if (i == 0)
                     materialItemPrefab.GetToggle().isOn = true;
 
-                panelOption.SetActive(false);
+                ceilingOption.SetActive(false);
 
                 itemPrefabs.Add(materialItemPrefab);
                 
@@ -235,23 +235,17 @@ namespace Quamelio
 
         private void SetUpMasterPrefabs()
         {
-            ItemPrefabBaseClass layoutSO = panelLayoutPrefab.GetComponent<ItemPrefabBaseClass>();
-            itemMasters.Add(layoutSO);
+            itemMasters.Add(panelLayoutPrefab.GetComponent<ItemPrefabBaseClass>());
 
-            ItemPrefabBaseClass panelSO = panelMaterialPrefab.GetComponent<ItemPrefabBaseClass>();
-            itemMasters.Add(panelSO);
+            itemMasters.Add(panelMaterialPrefab.GetComponent<ItemPrefabBaseClass>());
 
-            ItemPrefabBaseClass ceilingSO = ceilingMaterialPrefab.GetComponent<ItemPrefabBaseClass>();
-            itemMasters.Add(ceilingSO);
+            itemMasters.Add(ceilingMaterialPrefab.GetComponent<ItemPrefabBaseClass>());
 
-            ItemPrefabBaseClass flooringSO = flooringMaterialPrefab.GetComponent<ItemPrefabBaseClass>();
-            itemMasters.Add(flooringSO);
+            itemMasters.Add(flooringMaterialPrefab.GetComponent<ItemPrefabBaseClass>());
 
-            ItemPrefabBaseClass handrailSO = handrailMaterialPrefab.GetComponent<ItemPrefabBaseClass>();
-            itemMasters.Add(handrailSO);
+            itemMasters.Add(handrailMaterialPrefab.GetComponent<ItemPrefabBaseClass>());
 
-            ItemPrefabBaseClass buttonSO = buttonLayoutPrefab.GetComponent<ItemPrefabBaseClass>();
-            itemMasters.Add(buttonSO);
+            itemMasters.Add(buttonLayoutPrefab.GetComponent<ItemPrefabBaseClass>());
 
 
         }
@@ -274,18 +268,17 @@ namespace Quamelio
             UIEventBridge.OnSetStartingUndoState -= OnSetStartingUndoState;
         }
 
-        void OnSelectItemTypeUI(ItemPrefabBaseClass itemType, Option optionType)
+        void OnSelectItemTypeUI(ItemPrefabBaseClass item, Option optionType)
         {
             ItemPrefabBaseClass placedBackground = null;
 
-            GlobalWebData.currentMenuType = itemType.GetType();
+            GlobalWebData.currentMenuType = item.GetType();
 
-            string tempTitle = $"You're editing {itemType.GetMenuTitle()}.";
-            titleText.text = tempTitle;
+            titleText.text = $"You're editing {item.GetMenuTitle()}.";
 
             for (int i = 0; i < itemPrefabs.Count; i++)
             {
-                if (itemPrefabs[i].GetType() == itemType.GetType())
+                if (itemPrefabs[i].GetType() == item.GetType())
                 {
                     itemPrefabs[i].gameObject.SetActive(true);                    
                     placedBackground = itemPrefabs[i];
@@ -322,8 +315,7 @@ namespace Quamelio
                     }
                 }
 
-                string tempTitle = $"You're editing {itemMaster.GetMenuTitle()}.";
-                titleText.text = tempTitle;
+                titleText.text = $"You're editing {itemMaster.GetMenuTitle()}.";
 
                 for (int i = 0; i < itemPrefabs.Count; i++)
                 {
