@@ -231,7 +231,7 @@ namespace Quamelio {
 				}
 			}
 			// User custom setup
-			var setupError = (string) null;
+			string setupError = null;
 			try { onSetup?.Invoke(request, callbackData, out setupError); } catch (Exception exception) {
 				Debug.LogException(exception);
 				// In case the client handler doesn't set a setupError. We do this to avoid a failed response processing double-dispatch

@@ -20,8 +20,7 @@ namespace Quamelio {
 			var assetPath = AssetPath;
 			const string subfolderStart = "Resources/";
 			var resourceRootIndex = assetPath.IndexOf(subfolderStart);
-			var resourcePath = Path.GetFileNameWithoutExtension(assetPath.Substring(resourceRootIndex + subfolderStart.Length));
-			return resourcePath;
+			return Path.GetFileNameWithoutExtension(assetPath.Substring(resourceRootIndex + subfolderStart.Length));
 		}
 
 		public string GetSceneName(int buildIndex) => Path.GetFileNameWithoutExtension(m_ScenePaths[buildIndex]);

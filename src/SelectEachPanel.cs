@@ -41,7 +41,7 @@ namespace Quamelio
         private PanelSelectPropertiesSO m_OutlineProperties;
 
         private bool isSelected;
-        private Material tempTexture;
+        private Material tempMaterial;
         private float tempWidth;
         private bool screenshotSwitch;
 
@@ -135,13 +135,11 @@ namespace Quamelio
             {
                 m_Outline.enabled = isSelected;
 
-                float d = m_OutlineProperties.outlineWidth;
-                DOTween.To(TweenSelect, 0, d, 0.25f).SetEase(m_OutlineProperties.outlineAnims[0].value);
+                DOTween.To(TweenSelect, 0, m_OutlineProperties.outlineWidth, 0.25f).SetEase(m_OutlineProperties.outlineAnims[0].value);
             }
             else
             {
-                float d = m_OutlineProperties.outlineWidth;
-                DOTween.To(TweenSelect, 0, d, 0.25f).SetEase(m_OutlineProperties.outlineAnims[1].value).
+                DOTween.To(TweenSelect, 0, m_OutlineProperties.outlineWidth, 0.25f).SetEase(m_OutlineProperties.outlineAnims[1].value).
                         OnComplete(() => { m_Outline.enabled = isSelected;  }
                 );
             }
@@ -150,8 +148,7 @@ namespace Quamelio
         public void OnClearSelection()
         {
             isSelected = false;
-            float d = m_OutlineProperties.outlineWidth;
-            DOTween.To(TweenSelect, 0, d, 0.25f).SetEase(m_OutlineProperties.outlineAnims[1].value).
+            DOTween.To(TweenSelect, 0, m_OutlineProperties.outlineWidth, 0.25f).SetEase(m_OutlineProperties.outlineAnims[1].value).
                 OnComplete(() => { m_Outline.enabled = isSelected; }
             );
         }
@@ -213,7 +210,7 @@ namespace Quamelio
         }
 
         public bool GetIsSelected() { return isSelected; }
-        private void TweenSelect(float setter) { m_Outline.OutlineWidth = setter; }
+        private void TweenSelect(float width) { m_Outline.OutlineWidth = width; }
         private void OnFlashOutlines() { OnChangeLayout(); }
         private void OnScreenShot(Material material)
         {
@@ -226,7 +223,7 @@ namespace Quamelio
 
             if (screenshotSwitch)
             {
-                tempTexture = m_MeshRenderer.material;
+                tempMaterial = m_MeshRenderer.material;
                 m_MeshRenderer.material = material;
                 tempWidth = m_Outline.OutlineWidth;
                 TweenSelect(0);
@@ -235,7 +232,7 @@ namespace Quamelio
             }
             else
             {
-                m_MeshRenderer.material = tempTexture;
+                m_MeshRenderer.material = tempMaterial;
                 TweenSelect(tempWidth);
                 m_Outline.enabled = isSelected;
                 m_QuoteTMP.enabled = false;

@@ -6,7 +6,7 @@ namespace Quamelio
         public delegate void SetCabConfigUI(ref int capacity, ref bool height, ref bool entrance);
         public static SetCabConfigUI OnSetCabConfigData;
 
-        public delegate void SetHandrailUI(ref int railShape, ref bool railSide, ref bool raisSideInteractable, ref bool railBack, ref bool raisBackInteractable,
+        public delegate void SetHandrailUI(ref int railShape, ref bool railSide, ref bool railSideInteractable, ref bool railBack, ref bool railBackInteractable,
                 ref bool railBent, ref int bumperShape, ref bool bumperSide, ref bool bumperBack, ref bool bumperBent);
         public static SetHandrailUI OnSetHandrailData;
 

@@ -43,7 +43,7 @@ namespace Quamelio
 				{ "city", city },
 				{ "province", province },
 				{ "postalCode", postalCode },
-				{ "term", (didAcceptTerms ? "true" : "false").ToString() },
+				{ "term", didAcceptTerms ? "true" : "false" },
 				{ "firstName", firstName },
 				{ "lastName", lastName },
 				{ "email", email },
@@ -90,7 +90,7 @@ namespace Quamelio
 				token.Add("expires_at", DateTime.UtcNow.AddDays(1).ToLongDateString());
 				
 				IDictionary<string, object> dict = new Dictionary<string, object>() {
-					{ "status", 200 },
+					{ "status", ResponseCode.OK },
 					{ "id", 0 },
 					{ "valid", 1 },
 					{ "token", token },
@@ -175,7 +175,7 @@ namespace Quamelio
 			
 			if (user.userType == UserType.Guest) {
 				IDictionary<string, object> dict = new Dictionary<string, object>() {
-					{ "status", 200 },
+					{ "status", ResponseCode.OK },
 					{ "user", new Dictionary<string, object>() { { "id", profile.id }, { "email", profile.email }, { "isElevated", false },
 						{ "profile", new Dictionary<string, object>() { { "id", profile.profileId }, { "firstName", profile.firstName }, { "lastName", profile.lastName },
 							{ "address", profile.address }, { "city", profile.city }, { "province", profile.province }, { "postalCode", profile.postalCode } } } } },
@@ -184,8 +184,7 @@ namespace Quamelio
 				return new CoroutineHandle();
 			}
 			
-			string url = null;
-			url = "/api/users/{user_id}/update";
+			string url = "/api/users/{user_id}/update";
 			
 			IDictionary<string, string> header = new Dictionary<string, string>();
 			header.Add(GetAuthorizationHeader(user.apiToken));
@@ -212,10 +211,10 @@ namespace Quamelio
 		
 		
 		
-		public static CoroutineHandle GetUserProfile(string userId, bool isGuest, 
+		public static CoroutineHandle GetUserProfile(string apiToken, bool isGuest, 
 		Action<UserProfile> onSuccess, OnJsonRequestError onError)
 		{
-			var authentication = GetAuthorizationHeader(userId);
+			var authentication = GetAuthorizationHeader(apiToken);
 			IDictionary<string, string> header = new Dictionary<string, string>() {
 				{ authentication.Key, authentication.Value },
 			};
@@ -387,7 +386,7 @@ namespace Quamelio
 				}
 				
 				IDictionary<string, object> dict = new Dictionary<string, object>() {
-					{ "status", 200 },
+					{ "status", ResponseCode.OK },
 					{ "notifications", notifications },
 				};
 				handleResponse(null, new JsonResult(dict), null);
@@ -705,12 +704,12 @@ namespace Quamelio
 				jsonResult = new JsonResult(jsonResult.dict, errorMap);
 				
 				var finalMsg = "";
-				foreach (var errorms in errorMap) {
+				foreach (var errorEntry in errorMap) {
 					if (Debug.isDebugBuild) {
-						finalMsg = finalMsg + errorms.key + "\n";
+						finalMsg = finalMsg + errorEntry.key + "\n";
 					}
 					
-					finalMsg +=  string.Join("\n", errorms.errors);
+					finalMsg +=  string.Join("\n", errorEntry.errors);
 				}
 
 				if (!string.IsNullOrEmpty(finalMsg)) {
@@ -724,7 +723,7 @@ namespace Quamelio
 				return parser.ComposeErrorMessage();
 			}
 
-			if (status != 200) {
+			if (status != ResponseCode.OK) {
 				return "JSON status code " + status;
 			}
 			
