@@ -7,15 +7,15 @@ namespace Quamelio
     public class DesignMenuManagerUI : QuamelioUI
     {
         [QuamelioHeader]
-        [SerializeField, AutoFindComponent(AutoFindMode.Child, true, null, false, false, true), ReadOnlyInInspector] QuamelioUI[] allPages;
+        [SerializeField, AutoFindComponent(AutoFindMode.Child, true), ReadOnlyInInspector] QuamelioUI[] allPages;
 
         Stack<QuamelioUI> pageStack;
 
 
-        [SerializeField, AutoFindComponent(AutoFindMode.Child, true, null, false, false, true), ReadOnlyInInspector] HandrailDetailsUI handrailDetailsPage;
-        [SerializeField, AutoFindComponent(AutoFindMode.Child, true, null, false, false, true), ReadOnlyInInspector] CeilingDetailsUI ceilingDetailsPage;
-        [SerializeField, AutoFindComponent(AutoFindMode.Child, true, null, false, false, true), ReadOnlyInInspector] FlooringDetailsUI flooringDetailsPage;
-        [SerializeField, AutoFindComponent(AutoFindMode.Child, true, null, false, false, true), ReadOnlyInInspector] InitialCabSetupUI startingConfigPage;
+        [SerializeField, AutoFindComponent(AutoFindMode.Child, true), ReadOnlyInInspector] HandrailDetailsUI handrailDetailsPage;
+        [SerializeField, AutoFindComponent(AutoFindMode.Child, true), ReadOnlyInInspector] CeilingDetailsUI ceilingDetailsPage;
+        [SerializeField, AutoFindComponent(AutoFindMode.Child, true), ReadOnlyInInspector] FlooringDetailsUI flooringDetailsPage;
+        [SerializeField, AutoFindComponent(AutoFindMode.Child, true), ReadOnlyInInspector] InitialCabSetupUI startingConfigPage;
 
 
         [Header("Mobile Layout Only")]

@@ -12,8 +12,8 @@ namespace Quamelio
 {
    public class PdfUI : QuamelioUI
    {
-      [QuamelioHeader(null, 0, null)]
-      [UnityEngine.SerializeField, ReadOnlyInInspector, AutoFindComponent(AutoFindMode.Scene, true, null, false, false, true)] protected HomeHubUI m_HomeHub;
+      [QuamelioHeader]
+      [SerializeField, ReadOnlyInInspector, AutoFindComponent(AutoFindMode.Scene, true)] protected HomeHubUI m_HomeHub;
 
       [SerializeField] private GameObject savePrefab;
       [SerializeField] private SubmitSaveFileUI submitSaveFileUI;
@@ -141,8 +141,7 @@ namespace Quamelio
       {
          foreach (Component comp in contentObject.GetComponentsInChildren(typeof(SaveFilePrefab)))
          {
-            GameObject saveObj = (comp as SaveFilePrefab).gameObject;
-            Destroy(saveObj);
+            Destroy(comp.gameObject);
          }
          m_UserSaves.Clear();
       }
@@ -275,9 +274,9 @@ namespace Quamelio
          Hide();
       }
 
-      void OnSorted(int dropdown)
+      void OnSorted(int sortBy)
       {
-         SortFiles(dropdown);
+         SortFiles(sortBy);
       }
       #endregion
 
@@ -296,33 +295,33 @@ namespace Quamelio
          }
       }
 
-      int SortFilesList(SaveFilePrefab user1, SaveFilePrefab user2)
+      int SortFilesList(SaveFilePrefab save1, SaveFilePrefab save2)
       {
          switch (m_SortedBy)
          {
             //SortFilename abc
             case 0:
 
-               return user1.GetFileName().CompareTo(user2.GetFileName());
+               return save1.GetFileName().CompareTo(save2.GetFileName());
 
             //SortFilename cba
             case 1:
 
-               return user2.GetFileName().CompareTo(user1.GetFileName());
+               return save2.GetFileName().CompareTo(save1.GetFileName());
 
             //Date Updated New to Old
             case 2:
 
-               return user2.GetTimeStamp().CompareTo(user1.GetTimeStamp());
+               return save2.GetTimeStamp().CompareTo(save1.GetTimeStamp());
 
             //Date Updated Old to New
             case 3:
 
-               return user1.GetTimeStamp().CompareTo(user2.GetTimeStamp());
+               return save1.GetTimeStamp().CompareTo(save2.GetTimeStamp());
 
             default:
 
-               return user1.GetFileName().CompareTo(user2.GetFileName());
+               return save1.GetFileName().CompareTo(save2.GetFileName());
          }
       }
 

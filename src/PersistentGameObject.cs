@@ -12,7 +12,7 @@ namespace Quamelio
 
         void OnEnable()
         {
-            if(!PersistentGameObjectManager.NeedsNewID(this))
+            if(!PersistentGameObjectManager.CanKeepID(this))
             {
                 GenerateNewId();
                 QuamelioLog.Log(id);
@@ -53,7 +53,7 @@ namespace Quamelio
             }
         }
 
-        public static bool NeedsNewID(PersistentGameObject persistentGameObject)
+        public static bool CanKeepID(PersistentGameObject persistentGameObject)
         {
             if (persistentGameObject != null)
             {

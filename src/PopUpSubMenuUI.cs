@@ -28,11 +28,11 @@ namespace Quamelio
         #endregion
         protected virtual void OnEnable()
         {
-            startVector = new Vector2(startPos.anchoredPosition.x, startPos.anchoredPosition.y);
-            endVector = new Vector2(endPos.anchoredPosition.x, endPos.anchoredPosition.y);
+            startVector = startPos.anchoredPosition;
+            endVector = endPos.anchoredPosition;
             if (altPos != null)
             {
-                altVector = new Vector2(altPos.anchoredPosition.x, altPos.anchoredPosition.y);
+                altVector = altPos.anchoredPosition;
             }
 
             if (linkedToggle != null)

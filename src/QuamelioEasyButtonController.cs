@@ -92,7 +92,7 @@ namespace Quamelio
                     ? QuamelioEasyButtonSettings.defaultSettings.width
                     : buttonAttribute.width;
                 float halfWidth = Mathf.RoundToInt(width * 0.5f);
-                float halfContainerRect = Mathf.RoundToInt(containerRect.width * 0.5f);
+                float halfContainerWidth = Mathf.RoundToInt(containerRect.width * 0.5f);
 
                 Rect buttonContainerRect = new Rect(containerRect);
                 buttonContainerRect.height = labelRect.height;
@@ -129,7 +129,7 @@ namespace Quamelio
                             labelRect.x = buttonContainerRect.x + buttonContainerRect.width;
                             break;
                         case Align.Center:
-                            buttonContainerRect.x = containerRect.x + halfContainerRect - halfWidth;
+                            buttonContainerRect.x = containerRect.x + halfContainerWidth - halfWidth;
                             buttonRect.x = buttonContainerRect.x + QuamelioEasyButtonSettings.defaultSettings.padding;
                             labelRect.x = containerRect.x;
                             break;

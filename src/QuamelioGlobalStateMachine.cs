@@ -87,7 +87,7 @@ namespace Quamelio
                 if (!m_StateMachine.IsActiveState(null))
                 {
                     QuamelioLog.LogError(
-                        $"State machine not empty after full scene change!",
+                        "State machine not empty after full scene change!",
                         tag: s_Tag);
                 }
 

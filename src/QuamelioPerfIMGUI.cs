@@ -114,7 +114,7 @@ namespace Quamelio
                 return;
             }
             
-            float ratio = new Vector2(Screen.width, Screen.height).y / s_ReferenceScreenSize.y;
+            float ratio = Screen.height / s_ReferenceScreenSize.y;
             m_TextStyleForeground.fontSize = Mathf.RoundToInt(s_ReferenceFontSize * ratio);
             m_TextStyleBackground.fontSize = m_TextStyleForeground.fontSize;
             

@@ -66,8 +66,7 @@ namespace Quamelio
 				}
 			}
 			sceneLoading?.Invoke(sceneBuildIndex, mode);
-			AsyncOperation result = SceneManager.LoadSceneAsync(sceneBuildIndex, mode);
-			return result;
+			return SceneManager.LoadSceneAsync(sceneBuildIndex, mode);
 		}
 
 		public static AsyncOperation UnloadSceneAsync(Scene scene)
@@ -84,19 +83,19 @@ namespace Quamelio
 
 		static void OnSceneLoaded(Scene scene, LoadSceneMode loadSceneMode)
 		{
-			QuamelioLog.Log("Loaded scene:" + scene.name, null, 3, s_Tag);
+			QuamelioLog.Log("Loaded scene:" + scene.name, null, QuamelioLog.LogLevel.Log, s_Tag);
 			sceneLoaded?.Invoke(scene, loadSceneMode);
 		}
 
 		static void OnSceneUnloaded(Scene scene)
 		{
-			QuamelioLog.Log("Unloaded scene:" + scene.name, null, 3, s_Tag);
+			QuamelioLog.Log("Unloaded scene:" + scene.name, null, QuamelioLog.LogLevel.Log, s_Tag);
 			if(IsFinalSceneUnloadBeforeSingleSceneLoad(scene))
 			{
 				//
 				//	use this log spacer to visually seperate workflows
 				//
-				QuamelioLog.Log("---------------------------------------------------------------------------------", null, 3, s_Tag);
+				QuamelioLog.Log(QuamelioLog.DashedLine, null, QuamelioLog.LogLevel.Log, s_Tag);
 			}
 			sceneUnloaded?.Invoke(scene);
 		}

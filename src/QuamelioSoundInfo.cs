@@ -56,7 +56,7 @@ namespace Quamelio {
 		public float RandomVolume() => Random.Range(m_VolumeRange.x, m_VolumeRange.y);
 
 		public AudioClip RandomClip() {
-			var clip = (AudioClip) null;
+			AudioClip clip = null;
 			if (m_Clips != null && m_Clips.Length > 0) {
 				clip = m_Clips[Random.Range(0, m_Clips.Length)];
 			}

@@ -80,7 +80,7 @@ namespace Quamelio
 			scene.GetRootGameObjects(rootGameObjects);
 			foreach (GameObject go in rootGameObjects)
 			{
-				if (false || go.activeSelf || includeInactive)
+				if (go.activeSelf || includeInactive)
 				{
 					result = go.GetComponentInChildren(componentType, includeInactive);
 					if (result != null)
@@ -125,7 +125,7 @@ namespace Quamelio
 					scene.GetRootGameObjects(rootGameObjects);
 					foreach (GameObject go in rootGameObjects)
 					{
-						if (false || go.activeSelf || includeInactive)
+						if (go.activeSelf || includeInactive)
 						{
 							result = go.GetComponentInChildren(componentType, includeInactive);
 							if (null != result)
