@@ -59,7 +59,7 @@ namespace Velvavan.Example
         {
             var widget = AddComponent(Node(field, owner.gameObject, rect: true), typeof(T));
             Set(owner, field, widget);
-            return (T)(object)widget;
+            return (T)widget;
         }
 
         /// Sets a field (private ones and those of base classes too) by name.

@@ -69,7 +69,7 @@ namespace UnityEngine.InputSystem
         // since the previous frame ran, seen by the frame that follows it.
         public bool WasPressedThisFrame() => m_Enabled && PlayerLoop.frameCount == m_PressFrame + 1;
 
-        // Host side (contract): sets the value ReadValue returns and raises the event of the phase; ignored while disabled.
+        // Host side: sets the value ReadValue returns and raises the event of the phase; ignored while disabled.
         internal void StandInDrive(object value, InputActionPhase phase)
         {
             m_Value = value;

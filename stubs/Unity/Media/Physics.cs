@@ -35,7 +35,7 @@ namespace UnityEngine
 
         private static Collider[] s_Hits = Array.Empty<Collider>();
 
-        // Host side (contract): the colliders under the pointer, nearest first.
+        // Host side: the colliders under the pointer, nearest first.
         internal static void StandInSetHits(Collider[] hits) { s_Hits = hits == null ? Array.Empty<Collider>() : (Collider[])hits.Clone(); }
 
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction)

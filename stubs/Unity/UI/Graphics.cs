@@ -6,7 +6,7 @@ namespace UnityEngine.UI
 {
     public abstract class Graphic : UIBehaviour
     {
-        [SerializeField] private Color m_Color = new Color(1f, 1f, 1f, 1f);
+        [SerializeField] private Color m_Color = Color.white;
 
         public virtual Color color { get => m_Color; set => m_Color = value; }
     }

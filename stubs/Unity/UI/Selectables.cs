@@ -18,7 +18,7 @@ namespace UnityEngine.UI
 
         public static ColorBlock defaultColorBlock => new ColorBlock
         {
-            m_NormalColor = new Color(1f, 1f, 1f, 1f),
+            m_NormalColor = Color.white,
             m_PressedColor = new Color(200f / 255f, 200f / 255f, 200f / 255f, 1f),
         };
     }
