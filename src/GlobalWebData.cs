@@ -55,7 +55,7 @@ namespace Quamelio
 
             if (!hostIsReachable)
             {
-                QuamelioLog.LogError("The server is not reachable: service.example");
+                QuamelioLog.LogError("The server is not reachable: " + VelvavanWeb.Host);
                 yield break;
             }
 

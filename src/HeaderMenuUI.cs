@@ -152,16 +152,16 @@ namespace Quamelio
             IEnumerator<float> RestartDesignScene()
             {
                 yield return Timing.WaitForSeconds(1f);
-                SceneManager.UnloadSceneAsync("Design").completed += (a) =>
+                SceneManager.UnloadSceneAsync(Main.design).completed += (a) =>
                 {
                     Main.LoadDesignScene().completed += (b) =>
                     {
-                        Timing.RunCoroutine(fd());
+                        Timing.RunCoroutine(StartNewCustomization());
                     };
                 };
             }
 
-            IEnumerator<float> fd()
+            IEnumerator<float> StartNewCustomization()
             {
                 yield return Timing.WaitForOneFrame;
                 EventBridge.Scene.onStartNewCustomization.Invoke();

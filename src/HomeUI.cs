@@ -51,8 +51,7 @@ namespace Quamelio {
             if (saves.Count > 0) {
                 for (int i = 0; i < 2 && i < saves.Count; i++) {
                     UserQuote save = saves[i];
-                    GameObject savePreFab = Instantiate(savePrefab, contentObject);
-                    SaveFilePrefab_Alt saveFile = savePreFab.GetComponent<SaveFilePrefab_Alt>();
+                    SaveFilePrefab_Alt saveFile = Instantiate(savePrefab, contentObject).GetComponent<SaveFilePrefab_Alt>();
 
                     string saveData = MiniJSON.Json.Serialize(save.data);
 

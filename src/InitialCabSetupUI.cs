@@ -158,7 +158,7 @@ namespace Quamelio
             this.supplyInstallToggle.onValueChanged.RemoveAllListeners();
         }
 
-        private void BudgetSlider( float value )
+        private void SetBudgetFromSlider( float value )
         {
             if ( value >= 1 )
             {
@@ -282,9 +282,9 @@ namespace Quamelio
             this.Show( new QuamelioUITransition(), null );
         }
 
-        private void OnCapacitySelected( int dropdown )
+        private void OnCapacitySelected( int index )
         {
-            switch ( dropdown )
+            switch ( index )
             {
                 // 2500#
                 case ( 0 ):
@@ -329,7 +329,7 @@ namespace Quamelio
         {
             this.Hide( new QuamelioUITransition(), null );
             EventBridge.Scene.onStartingConfig.Invoke( this.cabSelected, this.isPassThrough, true );
-            this.BudgetSlider( this.budgetSlider.value );
+            this.SetBudgetFromSlider( this.budgetSlider.value );
             EventBridge.Server.onSetBudget?.Invoke(GlobalWebData.quoteData.budget);
             this.SetStartingPage();
 
@@ -358,7 +358,7 @@ namespace Quamelio
         private void OnSaveChanges()
         {
             EventBridge.Scene.onStartingConfig.Invoke( this.cabSelected, this.isPassThrough, true );
-            this.BudgetSlider( this.budgetSlider.value );
+            this.SetBudgetFromSlider( this.budgetSlider.value );
             EventBridge.Server.onSetBudget?.Invoke(GlobalWebData.quoteData.budget);
             this.startCustomizingButton.onClick.RemoveListener( this.OnSaveChanges );
             this.Hide( new QuamelioUITransition(), null );

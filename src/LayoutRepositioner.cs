@@ -31,7 +31,7 @@ namespace Quamelio {
             return m_RectTransform;
         }
 
-        public void SetRectTransform(Vector2 newPos) {
+        public void SetAnchoredPosition(Vector2 newPos) {
             m_RectTransform.anchoredPosition = newPos;
         }
     }

@@ -19,7 +19,7 @@ namespace Quamelio {
 
             if (repList.Count > 0) {
                 foreach (LayoutRepositioner rep in repList) {
-                    rep.SetRectTransform(rep.GetPosition_Desktop());
+                    rep.SetAnchoredPosition(rep.GetPosition_Desktop());
                 }
             }
             if (altList.Count > 0) {
@@ -53,7 +53,7 @@ namespace Quamelio {
 
             if (repList.Count > 0) {
                 foreach (LayoutRepositioner rep in repList) {
-                    rep.SetRectTransform(rep.GetPosition_Mobile());
+                    rep.SetAnchoredPosition(rep.GetPosition_Mobile());
                 }
             }
             if (altList.Count > 0) {

@@ -169,14 +169,14 @@ public class LoginUI : QuamelioUI
         m_ResetPasswordUI.Show();
     }
 
-    private void OnEmailEdit(string inputField)
+    private void OnEmailEdit(string text)
     {
-        emailText = inputField;
+        emailText = text;
     }
 
-    private void OnPasswordEdit(string inputField)
+    private void OnPasswordEdit(string text)
     {
-        passwordText = inputField;
+        passwordText = text;
     }
 
     protected override void DoHide()

@@ -35,8 +35,7 @@ public class NotificationsController : QuamelioMonoBehaviour
 
         foreach (Notification note in notifications)
         {
-            GameObject prefab = Instantiate(notificationPrefab, contentObject);
-            NotificationPrefab notePrefab = prefab.GetComponent<NotificationPrefab>();
+            NotificationPrefab notePrefab = Instantiate(notificationPrefab, contentObject).GetComponent<NotificationPrefab>();
             notePrefab.SetHeadingText(note.heading);
             notePrefab.SetBodyText(note.body);
         }
